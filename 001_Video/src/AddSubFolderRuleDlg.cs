@@ -1,7 +1,7 @@
 using System;
 using LogicNP.FolderViewControl;
 using SharedCS.Locations.View;
-using SharedCS.Location;
+using static SharedCS.Location;
 using SharedCS.Settings;
 using System.Windows.Forms;
 

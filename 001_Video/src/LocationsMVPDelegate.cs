@@ -1,8 +1,6 @@
 using SharedCS.Locations.Model;
 using SharedCS.Locations.View;
-using DevExpress.Data.TreeList;
 using DevExpress.XtraTreeList;
-using SharedCS.Locations.Events;
 using SharedCS.Locations.Presenter;
 
 namespace Video {

@@ -1,5 +1,4 @@
 using DevExpress.XtraEditors;
-using DevExpress.XtraSplashScreen;
 using Newtonsoft.Json;
 using SharedCS;
 using SharedCS.About;

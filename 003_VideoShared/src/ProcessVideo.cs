@@ -103,8 +103,8 @@ namespace VideoShared
         private bool IsValidLicence()
         {
             // Ensure registered and valid and not expired.
-            AboutDetails aboutDetails;
-			_regProductModel.GetAboutDetails(out aboutDetails, false);
+            AboutDetails aboutDetails = new AboutDetails();
+			_regProductModel.GetAboutDetails(ref aboutDetails, false);
 			if (null == aboutDetails || RegStatus.ReadError == aboutDetails.RegistrationStatus || !aboutDetails.IsRegistered
 				|| (aboutDetails.IsRegistered && aboutDetails.IsExpired))
 			{

@@ -243,7 +243,7 @@ namespace Video.Model
             WHERE run_id = @run_id 
             AND (opt_status = 0 OR opt_status = @restoreReadOnlyFailed)";
           command.Parameters.AddWithValue("@run_id", jobId);
-          command.Parameters.AddWithValue("@restoreReadOnlyFailed", VideoShared.FileCounterGroups.Groups.RestoreReadOnlyFailed);
+          command.Parameters.AddWithValue("@restoreReadOnlyFailed", VideoShared.FileCounterGroups.Groups.RestoreReadOnlyPropertyFailed);
           using (IDataReader reader = command.ExecuteReader(CommandBehavior.SingleRow))
           {
             if (reader.Read())

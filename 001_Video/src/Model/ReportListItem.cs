@@ -1,9 +1,7 @@
 using System;
 using SharedCS;
 using SharedCS.Scanner.Model;
-using SharedCS.Scanner.ViewModel;
 using System.Data.SQLite;
-using SharedCS.Extension;
 
 namespace Video.Model
 {

@@ -23,7 +23,7 @@ namespace Video.Model
 
         public string FormattedText(ulong jobId, string start, string end)
         {
-            FileCounterGroups filecounters = new FileCounterGroups();
+            var filecounters = new VideoShared.FileCounterGroups();
             // A fresh accessor per call reads the counters for this job only, so the text reflects
             // the database at the moment of selection.
             IReportDataAccessor ds = new ReportDataAccessor(_db, filecounters, jobId);

@@ -3,10 +3,8 @@ using System.Collections.Generic;
 using System.Threading;
 using SharedCS;
 using SharedCS.Scanner.Model;
-using SharedCS.Scanner.ViewModel;
 using System.Data;
 using System.Data.SQLite;
-using SharedCS.Extension;
 
 namespace Video.Model
 {

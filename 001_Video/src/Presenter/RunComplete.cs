@@ -43,8 +43,8 @@ namespace Video.Presenter
 
                     headerString = Resources.RunCompleteHeaderText,
 
-                    acceptButton = CustomTaskDialog.ButtonEnum.button2,
-                    cancelButton = CustomTaskDialog.ButtonEnum.button1,
+                    acceptButton = CustomTaskDialog.ButtonEnum.Button2,
+                    cancelButton = CustomTaskDialog.ButtonEnum.Button1,
                 });
             return result;
         }
@@ -57,7 +57,7 @@ namespace Video.Presenter
             {
                 var result = ShowCustomTaskDialog(_iMainView.Form,
                     total_reclaimed);
-                if (result.Equals(CustomTaskDialog.ButtonEnum.button2))
+                if (result.Equals(CustomTaskDialog.ButtonEnum.Button2))
                 {
                     // The event fires only for the View Report button and only when someone is
                     // subscribed.

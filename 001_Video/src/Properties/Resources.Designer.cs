@@ -265,7 +265,7 @@ namespace Video.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to End Time:.
+        ///   Looks up a localized string similar to End Time: {0}.
         /// </summary>
         internal static string ReportSummaryEnd {
             get {
@@ -274,7 +274,7 @@ namespace Video.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Error File(s):.
+        ///   Looks up a localized string similar to Error File(s): {0} ({1}).
         /// </summary>
         internal static string ReportSummaryErrorFiles {
             get {
@@ -301,7 +301,7 @@ namespace Video.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Video Files Found:.
+        ///   Looks up a localized string similar to Video Files Found: {0}.
         /// </summary>
         internal static string ReportSummaryFilesFound {
             get {
@@ -310,7 +310,7 @@ namespace Video.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Files Skipped:.
+        ///   Looks up a localized string similar to Files Skipped: {0} ({1}).
         /// </summary>
         internal static string ReportSummaryFilesSkipped {
             get {
@@ -319,7 +319,7 @@ namespace Video.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Files To Include:.
+        ///   Looks up a localized string similar to Files To Include: {0}.
         /// </summary>
         internal static string ReportSummaryFilesToInclude {
             get {
@@ -337,7 +337,7 @@ namespace Video.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Read-Only Video Files:.
+        ///   Looks up a localized string similar to Read-Only Video Files: {0}.
         /// </summary>
         internal static string ReportSummaryIncludeReadOnly {
             get {
@@ -346,7 +346,7 @@ namespace Video.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Job Status:.
+        ///   Looks up a localized string similar to Job Status: {0}.
         /// </summary>
         internal static string ReportSummaryJobStatus {
             get {
@@ -355,7 +355,7 @@ namespace Video.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to MOV File(s):.
+        ///   Looks up a localized string similar to MOV File(s): {0} ({1}).
         /// </summary>
         internal static string ReportSummaryMOVFiles {
             get {
@@ -364,7 +364,7 @@ namespace Video.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to MP4 File(s):.
+        ///   Looks up a localized string similar to MP4 File(s): {0} ({1}).
         /// </summary>
         internal static string ReportSummaryMP4Files {
             get {
@@ -427,7 +427,7 @@ namespace Video.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Start Time:.
+        ///   Looks up a localized string similar to Start Time: {0}.
         /// </summary>
         internal static string ReportSummaryStart {
             get {
@@ -436,7 +436,7 @@ namespace Video.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Optimized File/s:.
+        ///   Looks up a localized string similar to Optimized File/s: {0} ({1} before, {2} after, {3} saved).
         /// </summary>
         internal static string ReportSummarySuccess {
             get {
@@ -482,7 +482,7 @@ namespace Video.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Total Reclaimed:.
+        ///   Looks up a localized string similar to Total Reclaimed: {0}.
         /// </summary>
         internal static string RunCompleteTotalReclaimed {
             get {
@@ -491,7 +491,7 @@ namespace Video.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Report ID:.
+        ///   Looks up a localized string similar to Report ID: {0}.
         /// </summary>
         internal static string RunID {
             get {

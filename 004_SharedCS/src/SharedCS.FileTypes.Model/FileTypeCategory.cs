@@ -1,0 +1,4 @@
+namespace SharedCS.FileTypes.Model
+{
+    public enum FileTypeCategory { MP4, MOV }
+}

@@ -1,0 +1,7 @@
+namespace SharedCS.NETSystemWrappers
+{
+    public interface INXFileInfo
+    {
+        string FullName { get; }
+    }
+}
