@@ -1,5 +1,9 @@
 namespace SharedCS.RegistrationEntry
 {
+    /// <summary>
+    /// None: nothing stored; Invalid: a key the licence library refuses; Expired: a valid key past its
+    /// date (still IsRegistered, with IsExpired). Registration gives no TRIAL_EXPIRED: there is no trial.
+    /// </summary>
     public enum RegStatus { None, ReadError, Registered, Expired, TRIAL_EXPIRED, Invalid }
 
     /// <summary>
