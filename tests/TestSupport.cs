@@ -31,13 +31,13 @@ namespace Tests
         }
 
         /// <summary>
-        /// Makes a small video with ffmpeg.
+        /// Makes a small video with ffmpeg; with a high crf, one the optimiser can't make smaller.
         /// </summary>
-        protected static string MakeVideo(string path, int seconds = 2)
+        protected static string MakeVideo(string path, int seconds = 2, int crf = 5)
         {
             Directory.CreateDirectory(Path.GetDirectoryName(path));
             var p = Process.Start(new ProcessStartInfo("ffmpeg",
-                $"-loglevel error -y -f lavfi -i testsrc=duration={seconds}:size=320x240:rate=25 -c:v libx264 -crf 5 \"{path}\"")
+                $"-loglevel error -y -f lavfi -i testsrc=duration={seconds}:size=320x240:rate=25 -c:v libx264 -crf {crf} \"{path}\"")
                 { UseShellExecute = false });
             p.WaitForExit();
             Assert.Equal(0, p.ExitCode);

@@ -1017,6 +1017,7 @@ namespace Video
             resources.ApplyResources(this.helpSubItem, "Ab");
             this.helpSubItem.Id = 7;
             this.helpSubItem.LinksPersistInfo.AddRange(new DevExpress.XtraBars.LinkPersistInfo[] {
+            new DevExpress.XtraBars.LinkPersistInfo(this.helpMenuItem),
             new DevExpress.XtraBars.LinkPersistInfo(this.registerMenuItem, true),
             new DevExpress.XtraBars.LinkPersistInfo(this.aboutMenuItem, true)});
             this.helpSubItem.Name = "Ab";

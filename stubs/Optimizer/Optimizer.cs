@@ -93,7 +93,9 @@ namespace Optimizer
         }
 
         /// <summary>
-        /// Re-encodes the video with x264 (audio copied), reporting each ffmpeg progress block.
+        /// Re-encodes the video with x264 (audio copied), reporting each ffmpeg progress block. It waits
+        /// for ffmpeg with a timeout: with none, Mono also waits for the end of the stderr reading,
+        /// which it sometimes never signals.
         /// </summary>
         static int Encode(string input, string output, string threads, double duration)
         {
@@ -111,11 +113,11 @@ namespace Optimizer
                 else if (line == "progress=continue" && Progress(duration > 0 ? (int)Math.Min(99, microseconds / 1e4 / duration) : 0))
                 {
                     ffmpeg.Kill();
-                    ffmpeg.WaitForExit();
+                    ffmpeg.WaitForExit(int.MaxValue);
                     return UserCancelled;
                 }
             }
-            ffmpeg.WaitForExit();
+            ffmpeg.WaitForExit(int.MaxValue);
             if (ffmpeg.ExitCode == 0)
                 return Success;
             // Only one line: the service never reads this pipe, so much more would block.

@@ -1,4 +1,3 @@
-using System;
 using System.Drawing;
 using System.Globalization;
 using System.IO;
@@ -13,7 +12,7 @@ namespace SharedCS.LicenceDialog
     public abstract class LicenceProviderBase
     {
         /// <summary>
-        /// The licence file's name, in the program's folder, for a two-letter UI language id.
+        /// The licence file's name, in the folder of the provider's assembly, for a two-letter UI language id.
         /// </summary>
         protected internal abstract string LicenceForLanguage(string langId);
 
@@ -38,7 +37,7 @@ namespace SharedCS.LicenceDialog
         public void OnShowLicence()
         {
             string fileName = _provider.LicenceForLanguage(CultureInfo.CurrentUICulture.TwoLetterISOLanguageName);
-            using (var dlg = new LicenceDlg(_resourceAccessor, _provider.DialogTitle, Path.Combine(AppDomain.CurrentDomain.BaseDirectory, fileName)))
+            using (var dlg = new LicenceDlg(_resourceAccessor, _provider.DialogTitle, Path.Combine(Path.GetDirectoryName(_provider.GetType().Assembly.Location), fileName)))
             {
                 dlg.ShowDialog();
             }

@@ -101,13 +101,14 @@ namespace SharedCS.Scanner.Model
         }
 
         /// <summary>
-        /// True with no current run. The connection's lock is re-entrant, so alreadyLocked makes no
-        /// difference.
+        /// True with no current run. alreadyLocked is passed by the application processes just after
+        /// GetNextCandidateFile found no file: then false while a file is left to take, so one the
+        /// scan recorded in between, before it finished, is still taken.
         /// </summary>
         public bool IsScanFinished(bool alreadyLocked)
         {
             var finished = Db.Scalar(_db, "SELECT scan_finished FROM CurrentRun");
-            return finished == null || (long)finished != 0;
+            return (finished == null || (long)finished != 0) && (!alreadyLocked || GetCandidateFileUnproccessedCount() == 0);
         }
 
         public CandidateFile GetNextCandidateFile()
