@@ -162,15 +162,16 @@ namespace Tests
                     var tree = Find<TreeList>(d, "fileTypesTree");
                     Assert.True(tree.Nodes[0].Nodes.Cast<TreeNode>().All(n => n.Checked));
                     Assert.False(tree.Nodes[1].Nodes[0].Checked);
-                    Assert.False(d.ExcludeReadOnlyFiles);
+                    Assert.True(d.ExcludeReadOnlyFiles);
                     Assert.Equal(1, d.getPerformanceIndex());
                 };
                 Modal<PreferencesDlg>(() => ClickMenu(app.Main, "preferencesMenuItem"), d =>
                 {
                     var tree = Find<TreeList>(d, "fileTypesTree");
                     Assert.True(tree.Nodes[1].Nodes[0].Checked);
+                    Assert.False(d.ExcludeReadOnlyFiles);
                     SetCheck(d, tree.Nodes[1].Nodes[0], false);
-                    d.ExcludeReadOnlyFiles = false;
+                    d.ExcludeReadOnlyFiles = true;
                     d.setPerformanceIndex(1);
                     d.AcceptButton.PerformClick();
                 });
@@ -180,7 +181,7 @@ namespace Tests
                     var tree = Find<TreeList>(d, "fileTypesTree");
                     SetCheck(d, tree.Nodes[0], false);
                     SetCheck(d, tree.Nodes[1].Nodes[0], true);
-                    d.ExcludeReadOnlyFiles = true;
+                    d.ExcludeReadOnlyFiles = false;
                     d.setPerformanceIndex(0);
                     d.CancelButton.PerformClick();
                 });
@@ -192,7 +193,7 @@ namespace Tests
             }
             var service = ServiceStorage();
             Assert.Equal(new[] { "MP4 mp4", "MP4 m4v" }, service.SelectedFileExtensions.Select(e => e.Category + " " + e.Extension));
-            Assert.True(service.IncludeReadOnlyFiles);
+            Assert.False(service.IncludeReadOnlyFiles);
             Assert.Equal("1", service.GetSetting("PerformanceIndex"));
         }
 

@@ -185,6 +185,7 @@ namespace Tests
             dsc.SelectedFileExtensions = new List<ExtensionType> { new ExtensionType(FileTypeCategory.MP4, "mp4"),
                 new ExtensionType(FileTypeCategory.MOV, "mov") };
             dsc.RootIncludedLocations = new List<PersistedLocation> { new PersistedLocation(Folder) };
+            dsc.IncludeReadOnlyFiles = false;
             string a = MakeVideo(Path.Combine(_root, "a.mp4"), 1), b = MakeVideo(Path.Combine(_root, "sub", "B.MOV"), 1);
             string readOnly = MakeVideo(Path.Combine(_root, "ro.mp4"), 1);
             File.SetAttributes(readOnly, FileAttributes.ReadOnly);

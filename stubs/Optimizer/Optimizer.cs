@@ -8,6 +8,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Text;
+using System.Threading;
 
 namespace Optimizer
 {
@@ -93,17 +94,17 @@ namespace Optimizer
         }
 
         /// <summary>
-        /// Re-encodes the video with x264 (audio copied), reporting each ffmpeg progress block. It waits
-        /// for ffmpeg with a timeout: with none, Mono also waits for the end of the stderr reading,
-        /// which it sometimes never signals.
+        /// Re-encodes the video with x264 (audio copied), reporting each ffmpeg progress block. ffmpeg's
+        /// errors are read on a thread of this program's own: read with BeginErrorReadLine, Mono
+        /// sometimes took most of a minute to end the program.
         /// </summary>
         static int Encode(string input, string output, string threads, double duration)
         {
             Process ffmpeg = Run("ffmpeg", "-nostdin -y -v error -nostats -i " + Quote(input) + " -threads " + threads
                 + " -c:v libx264 -preset veryfast -crf 28 -c:a copy -progress pipe:1 " + Quote(output));
             string lastError = null;
-            ffmpeg.ErrorDataReceived += (s, e) => lastError = e.Data ?? lastError;
-            ffmpeg.BeginErrorReadLine();
+            var errorReader = new Thread(() => { string text; while ((text = ffmpeg.StandardError.ReadLine()) != null) lastError = text; }) { IsBackground = true };
+            errorReader.Start();
             double microseconds = 0;
             string line;
             while ((line = ffmpeg.StandardOutput.ReadLine()) != null)
@@ -113,14 +114,15 @@ namespace Optimizer
                 else if (line == "progress=continue" && Progress(duration > 0 ? (int)Math.Min(99, microseconds / 1e4 / duration) : 0))
                 {
                     ffmpeg.Kill();
-                    ffmpeg.WaitForExit(int.MaxValue);
+                    ffmpeg.WaitForExit();
                     return UserCancelled;
                 }
             }
-            ffmpeg.WaitForExit(int.MaxValue);
+            ffmpeg.WaitForExit();
             if (ffmpeg.ExitCode == 0)
                 return Success;
             // Only one line: the service never reads this pipe, so much more would block.
+            errorReader.Join();
             Console.Error.WriteLine(lastError);
             return GeneralFailure;
         }

@@ -54,11 +54,11 @@ namespace SharedCS.Scanner.Model
         }
 
         /// <summary>
-        /// Stored as the setting "IncludeReadOnlyFiles", "true" or "false".
+        /// Stored as the setting "IncludeReadOnlyFiles", "true" or "false"; included until the user unticks it.
         /// </summary>
         public bool IncludeReadOnlyFiles
         {
-            get => GetSetting(IncludeReadOnlyFilesSetting) == "true";
+            get => GetSetting(IncludeReadOnlyFilesSetting) != "false";
             set => SetSetting(IncludeReadOnlyFilesSetting, value ? "true" : "false");
         }
 
