@@ -35,7 +35,7 @@ namespace Tests
     public class RunControlTests : TempStorageTest
     {
         const int Files = 4;
-        const string ServiceName = "NXPowerLite Video";
+        static readonly string ServiceName = new Service1(StorageFactory.StorageType._InMemCollectiveStorage).ServiceName;
         static readonly TimeSpan Bound = TimeSpan.FromSeconds(30);
         readonly string _videos, _oldDirectory = Environment.CurrentDirectory;
         readonly ManualResetEventSlim _startGate = new ManualResetEventSlim(true), _stopGate = new ManualResetEventSlim(true);
