@@ -135,7 +135,7 @@ namespace Tests
         public void Start_ShowsStartingThenProgressWithSizes_StartBecomesPause_EditingLocked()
         {
             _startGate.Reset();
-            StartService();
+            StartService(new HeldProduct(1));
             TickUntil(() => StatusText == Resources.StatusBarStarting);
             Assert.False(Enabled("buttonStart"));
             _startGate.Set();
@@ -152,7 +152,7 @@ namespace Tests
         [Fact]
         public void Pause_ShowsPausingThenPaused_ButtonReadsResume_ResumeCarriesOnWithFilesLeft()
         {
-            StartService();
+            StartService(new HeldProduct(1));
             TickUntil(() => _storage.GetProgress()[0] >= 1 && _main.GetStartButtonText() == Resources.StartButtonPause);
             _stopGate.Reset();
             Program.StartClicked();
@@ -162,7 +162,7 @@ namespace Tests
             Assert.Equal(Resources.StartButtonResume, _main.GetStartButtonText());
             Assert.True(Enabled("buttonStart") && Enabled("buttonStop") && _service.Join(Bound));
             ulong done = _storage.GetProgress()[0];
-            Assert.InRange(done, 1UL, Files - 1UL);
+            Assert.Equal(1UL, done);
 
             _startGate.Reset();
             StartService();
@@ -178,7 +178,7 @@ namespace Tests
         [Fact]
         public void Stop_AsksToConfirm_CancelChangesNothing_FinishEndsReportsAndClearsTheRun()
         {
-            StartService();
+            StartService(new HeldProduct(0));
             TickUntil(() => _main.GetStartButtonText() == Resources.StartButtonPause);
             Dialogs(Resources.CancelBtnText);
             Call("AbortClicked");
@@ -237,7 +237,7 @@ namespace Tests
         [Fact]
         public void Stop_WhilePaused_EndsTheRunAndRefreshesTheView()
         {
-            StartService();
+            StartService(new HeldProduct(1));
             TickUntil(() => _storage.GetProgress()[0] >= 1 && _main.GetStartButtonText() == Resources.StartButtonPause);
             Program.StartClicked();
             TickUntil(() => StatusText == Resources.StatusBarPaused);
@@ -303,6 +303,8 @@ namespace Tests
                 new LocationsModel(new PersistLocations(coordinator), null, null, null), null, counters, process, service, true,
                 product ?? new LicensedProduct(), new ReportGenerator(coordinator));
             service.SetPresenter(scanner.Presenter);
+            if (product is HeldProduct held)
+                held.Presenter = scanner.Presenter;
             // The thread ends, as the service's process would, once the presenter is done with both workers.
             var workersDone = new CountdownEvent(2);
             service.SetBackgroundWorkerOnFinishedHandler((s, e) => workersDone.Signal());
@@ -408,6 +410,24 @@ namespace Tests
         class FailingProduct : IRegisterProduct
         {
             public void GetAboutDetails(ref AboutDetails aboutDetails, bool reread) => throw new IOException("The licence store can't be read.");
+        }
+
+        /// <summary>
+        /// A registration that reads as registered; once the given number of files is compressed,
+        /// each licence check waits until the service is asked to stop, so the run can't end by itself.
+        /// </summary>
+        class HeldProduct : IRegisterProduct
+        {
+            readonly int _files;
+            public IPresenter Presenter;
+
+            public HeldProduct(int files) => _files = files;
+
+            public void GetAboutDetails(ref AboutDetails aboutDetails, bool reread)
+            {
+                SpinWait.SpinUntil(() => Regex.Matches(Log(), "Compressed file").Count < _files || Presenter.IsAppCancellationPending(), Bound);
+                new LicensedProduct().GetAboutDetails(ref aboutDetails, reread);
+            }
         }
 
         /// <summary>
