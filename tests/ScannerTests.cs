@@ -185,7 +185,6 @@ namespace Tests
             dsc.SelectedFileExtensions = new List<ExtensionType> { new ExtensionType(FileTypeCategory.MP4, "mp4"),
                 new ExtensionType(FileTypeCategory.MOV, "mov") };
             dsc.RootIncludedLocations = new List<PersistedLocation> { new PersistedLocation(Folder) };
-            dsc.IncludeReadOnlyFiles = false;
             string a = MakeVideo(Path.Combine(_root, "a.mp4"), 1), b = MakeVideo(Path.Combine(_root, "sub", "B.MOV"), 1);
             string readOnly = MakeVideo(Path.Combine(_root, "ro.mp4"), 1);
             File.SetAttributes(readOnly, FileAttributes.ReadOnly);
@@ -195,17 +194,18 @@ namespace Tests
             mvp.Presenter.SetLocations(new List<Location> { new Location(_root, null, null, Location.RuleType.Include),
                 new Location(Path.Combine(_root, "skip"), null, null, Location.RuleType.Exclude) });
 
+            // Read-only files are included until the user unticks them.
+            mvp.Presenter.OnStart();
+            WaitFor(() => Idle(view));
+            Assert.Equal(new[] { a, readOnly, b }, Candidates(db));
+
+            dsc.Clear();
+            dsc.IncludeReadOnlyFiles = false;
             mvp.Presenter.OnStart();
             WaitFor(() => Idle(view));
             Assert.Equal(new[] { a, b }, Candidates(db));
             Assert.Equal(new[] { "All:3", "FailedParsingContainer:1" }, Column(db, "SELECT type || ':' || num_of_file FROM FileCounter"
                 + " INNER JOIN FileCounterType ON FileCounterType.id = type_id WHERE run_id = " + LastRun + " ORDER BY type"));
-
-            dsc.Clear();
-            dsc.IncludeReadOnlyFiles = true;
-            mvp.Presenter.OnStart();
-            WaitFor(() => Idle(view));
-            Assert.Equal(new[] { a, readOnly, b }, Candidates(db));
         }
 
         [Fact]

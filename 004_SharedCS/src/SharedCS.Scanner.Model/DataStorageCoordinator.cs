@@ -246,6 +246,8 @@ namespace SharedCS.Scanner.Model
                                 + table + " WHERE path = @p1", runId, location.Path);
                         }
                     }
+                    // The run keeps the read-only choice in effect, also when the user never saved one.
+                    IncludeReadOnlyFiles = IncludeReadOnlyFiles;
                     Db.Exec(_db, @"INSERT INTO JobExtensions (run_id, extension) SELECT @p0, extension FROM Extensions ORDER BY rowid;
                         INSERT INTO JobSettings (run_id, name, value) SELECT @p0, name, value FROM Settings;
                         DELETE FROM ScannedFolders; DELETE FROM CurrentRun;
