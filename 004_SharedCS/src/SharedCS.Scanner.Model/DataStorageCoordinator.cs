@@ -153,7 +153,7 @@ namespace SharedCS.Scanner.Model
         /// </summary>
         public bool AreAllCandidateFilesProcessed()
         {
-            return IsScanFinished(false) && GetCandidateFileUnproccessedCount() == 0;
+            return IsScanFinished(true);
         }
 
         /// <summary>
@@ -164,7 +164,6 @@ namespace SharedCS.Scanner.Model
         public void LogCounters(bool includeSuccessful, bool includeErrors)
         {
             long runId = ReportedRunId();
-            long readOnlyRestoreFailed = _customCounters.ReadOnlyRestoreFailedValue();
             var counters = new Dictionary<string, IFileCounters>();
             void Add(string name, object count, object size)
             {
@@ -190,16 +189,18 @@ namespace SharedCS.Scanner.Model
                     Add((string)row[0], row[1], row[2]);
                 }
             }
-            foreach (var row in Db.Rows(_db, @"SELECT opt_status, COUNT(1), TOTAL(size_before), TOTAL(after_size)
-                FROM CandidateFileVector WHERE run_id = @p0 AND process_status = @p1 GROUP BY opt_status",
-                runId, (long)MachineOptStatus.ProcessSuccess))
+            // A result whose read-only flag could not be restored still counts as a success.
+            foreach (var row in Db.Rows(_db, @"SELECT CASE WHEN opt_status IN (0, @p2) THEN 0 ELSE opt_status END AS result,
+                COUNT(1), TOTAL(size_before), TOTAL(after_size) FROM CandidateFileVector
+                WHERE run_id = @p0 AND process_status = @p1 GROUP BY result",
+                runId, (long)MachineOptStatus.ProcessSuccess, _customCounters.ReadOnlyRestoreFailedValue()))
             {
                 long group = (long)row[0];
-                if (group != 0 && group != readOnlyRestoreFailed && includeErrors)
+                if (group != 0 && includeErrors)
                 {
                     Add(_customCounters.GetName(group, false, true), row[1], row[2]);
                 }
-                else if ((group == 0 || group == readOnlyRestoreFailed) && includeSuccessful)
+                else if (group == 0 && includeSuccessful)
                 {
                     Add("OptimizedBeforeCounts", row[1], row[2]);
                     Add("OptimizedAfterCounts", row[1], row[3]);
