@@ -382,10 +382,8 @@ namespace Tests
             public List<int> GetLocationsListSelectedIndices() => Selected;
             public void SetEmptyLocationsLabelToVisible() { }
             public void AddRootNodeLocationToView(LocationDisplayable l, Locations.LocationsImageIndex i) { }
-            public void AddInclSubfolderRuleToView(LocationDisplayable l, Locations.LocationsImageIndex i) { }
             public void AddExclSubfolderRuleToView(LocationDisplayable l, Locations.LocationsImageIndex i) { }
             public void PrepareToLoadLocations(List<Image> images) { }
-            public void SetSelectedLocation(string path) { }
         }
 
         /// <summary>

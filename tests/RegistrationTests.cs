@@ -189,8 +189,6 @@ namespace Tests
             public bool IsValidDelegate(string key) => Keys.ContainsKey(key);
             public bool IsExpiredDelegate(string key) => Keys.TryGetValue(key, out var k) && k.Expired;
             public string ExpiryDateDelegate(string key) => "2020-01-31";
-            public string GetBuyNowUrlDelegate(string key, int verMajor) => "";
-            public string GetMoreInfoUrlDelegate(string key, int verMajor) => "";
         }
 
         private Registration Registration() => new Registration(_product, _verifier, new RegistrationPersistence(_product));

@@ -1,6 +1,3 @@
-using System.Collections.Generic;
-using SharedCS.Settings;
-
 namespace SharedCS.FileTypes
 {
     /// <summary>
@@ -8,10 +5,5 @@ namespace SharedCS.FileTypes
     /// </summary>
     public interface IFileTypesProfileChooser
     {
-        List<ProfileNameIdPair> FileTypesProfileOptions { set; }
-        bool FileTypesProfileEditBtnState { set; }
-        string FileTypesProfileEditBtnText { set; }
-        int FileTypesSelProfile { get; set; }
-        ProfileNameIdPair FileTypesSelProfileNameIdPair { get; set; }
     }
 }

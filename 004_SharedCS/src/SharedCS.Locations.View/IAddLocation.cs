@@ -1,5 +1,3 @@
-using SharedCS.Settings;
-
 namespace SharedCS.Locations.View
 {
     /// <summary>
@@ -8,11 +6,8 @@ namespace SharedCS.Locations.View
     public interface IAddLocation
     {
         bool IsEditMode { set; }
-        void SetSettingsId(ProfileNameIdPair settingsPair);
-        void SetFileTypesId(ProfileNameIdPair filetypesPair);
         void SetInitialControlsState();
         void ShowAddLocationView();
-        void SelectFolderPath(string pathToSelect);
         void ChangeWarning(string warning);
         void SetWarningVisibility(bool isVisible);
         void SetOKEnabled(bool state);
@@ -32,10 +27,6 @@ namespace SharedCS.Locations.View
         void SetWarningVisibility(bool isVisible);
         void SetOKEnabled(bool state);
         void SetProfilesControlsState(bool enabled);
-        void SetTitleText(string title);
-        void SetSettingsId(ProfileNameIdPair settingsId);
-        void SetFileTypesId(ProfileNameIdPair filetypesId);
-        void SelectFolderPath(string pathToSelect);
         void SetFolderTypeControl(bool isIncludedSelected);
     }
 

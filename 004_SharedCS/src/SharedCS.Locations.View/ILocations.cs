@@ -11,7 +11,6 @@ namespace SharedCS.Locations.View
     {
         void SetEmptyLocationsLabelToVisible();
         void AddRootNodeLocationToView(LocationDisplayable locDisp, Presenter.Locations.LocationsImageIndex imgIndex);
-        void AddInclSubfolderRuleToView(LocationDisplayable locDisp, Presenter.Locations.LocationsImageIndex imgIndex);
         void AddExclSubfolderRuleToView(LocationDisplayable locDisp, Presenter.Locations.LocationsImageIndex imgIndex);
 
         /// <summary>
@@ -23,6 +22,5 @@ namespace SharedCS.Locations.View
         /// The selected nodes' ids: a node's id is its append order since PrepareToLoadLocations.
         /// </summary>
         List<int> GetLocationsListSelectedIndices();
-        void SetSelectedLocation(string path);
     }
 }

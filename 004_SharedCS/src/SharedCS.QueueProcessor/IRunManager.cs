@@ -6,6 +6,5 @@ namespace SharedCS.QueueProcessor
     public interface IRunManager
     {
         void ResetCurrentRunWithAbort(bool resetAntiThrashingOnly);
-        bool IsRegistered();
     }
 }

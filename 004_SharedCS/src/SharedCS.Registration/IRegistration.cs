@@ -12,8 +12,6 @@ namespace SharedCS.Registration
         bool IsValidDelegate(string key);
         bool IsExpiredDelegate(string key);
         string ExpiryDateDelegate(string key);
-        string GetBuyNowUrlDelegate(string key, int verMajor);
-        string GetMoreInfoUrlDelegate(string key, int verMajor);
     }
 
     /// <summary>

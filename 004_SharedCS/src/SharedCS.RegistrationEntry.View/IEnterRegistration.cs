@@ -7,12 +7,6 @@ namespace SharedCS.RegistrationEntry.View
     {
         void ShowEnterRegistrationView();
         void CloseDialog();
-        void EnterWaitState(string msg);
-        void LeaveWaitState();
         void UpdateWarning(string msg, string url);
-        void SetTitleText(string text);
-        void SetTopText(string text);
-        void SetHyperlinkVisibility(bool isVisible);
-        void SetHyperlinkText(string text);
     }
 }

@@ -7,9 +7,7 @@ namespace SharedCS.Settings
     /// </summary>
     public interface IPersistLocations
     {
-        void GetIncludedLocations(IStructuredMessage settingsData);
         void SetIncludedLocations(List<PersistedLocation> locs);
-        void GetExcludedLocations(IStructuredMessage settingsData);
         void SetExcludedLocations(List<PersistedLocation> locs);
         List<Location> GetIncludedLocations();
         List<Location> GetExcludedLocations();

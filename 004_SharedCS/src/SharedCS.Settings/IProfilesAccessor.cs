@@ -1,6 +1,3 @@
-using System.Collections.Generic;
-using System.Collections.ObjectModel;
-
 namespace SharedCS.Settings
 {
     /// <summary>
@@ -8,10 +5,8 @@ namespace SharedCS.Settings
     /// </summary>
     public interface IProfilesAccessor
     {
-        ReadOnlyCollection<IBaseProfile> GetProfiles();
         string GetDefaultName();
         string GetExtraBuiltInProfileName(UniqueProfileID profileId);
-        bool IsExtraBuiltInProfile(string strId);
     }
 
     /// <summary>
@@ -41,10 +36,5 @@ namespace SharedCS.Settings
     /// </summary>
     public interface ISettingsProfileChooser
     {
-        List<ProfileNameIdPair> SettingsProfileOptions { set; }
-        bool SettingsProfileEditBtnState { set; }
-        string SettingsProfileEditBtnText { set; }
-        int SettingsSelProfile { get; set; }
-        ProfileNameIdPair SettingsSelProfileNameIdPair { get; set; }
     }
 }
