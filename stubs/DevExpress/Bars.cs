@@ -31,10 +31,9 @@ namespace DevExpress.XtraBars
     {
         public LinkPersistInfo(BarItem item) : this(item, false) { }
         public LinkPersistInfo(BarItem item, bool beginGroup) { Item = item; BeginGroup = beginGroup; }
-        public LinkPersistInfo(BarLinkUserDefines userDefine, BarItem item, BarItemPaintStyle paintStyle) : this(item) { PaintStyle = paintStyle; }
+        public LinkPersistInfo(BarLinkUserDefines userDefine, BarItem item, BarItemPaintStyle paintStyle) : this(item) { }
         public BarItem Item { get; }
         public bool BeginGroup { get; }
-        public BarItemPaintStyle PaintStyle { get; }
     }
 
     public abstract class BarItem : Component
@@ -150,7 +149,6 @@ namespace DevExpress.XtraBars
     public class BarManager : Component, ISupportInitialize
     {
         bool built;
-        public BarManager() { }
         public BarManager(IContainer container) { container?.Add(this); }
         public List<Bar> Bars { get; } = new List<Bar>();
         public List<BarItem> Items { get; } = new List<BarItem>();

@@ -20,17 +20,12 @@ namespace DevExpress.XtraEditors.Controls
     /// <summary>A button inside an editor; the combo's own drop-down arrow stands for it.</summary>
     public class EditorButton
     {
-        public EditorButton(ButtonPredefines kind) { Kind = kind; }
-        public ButtonPredefines Kind { get; set; }
+        public EditorButton(ButtonPredefines kind) { }
     }
 
     public class EditorButtonCollection : List<EditorButton> { }
 
-    public class OpenLinkEventArgs : EventArgs
-    {
-        public object EditValue { get; set; }
-        public bool Handled { get; set; }
-    }
+    public class OpenLinkEventArgs : EventArgs { }
 }
 
 namespace DevExpress.XtraEditors.Repository
@@ -297,14 +292,5 @@ namespace DevExpress.XtraEditors
     }
 
     /// <summary>Arguments for owner-drawing one item of a list or combo drop-down.</summary>
-    public class ListBoxDrawItemEventArgs : EventArgs
-    {
-        public Graphics Graphics { get; set; }
-        public AppearanceObject Appearance { get; set; } = new AppearanceObject();
-        public Rectangle Bounds { get; set; }
-        public object Item { get; set; }
-        public int Index { get; set; }
-        public DrawItemState State { get; set; }
-        public bool Handled { get; set; }
-    }
+    public class ListBoxDrawItemEventArgs : EventArgs { }
 }

@@ -190,12 +190,6 @@ namespace DevExpress.XtraTreeList
             if (hadSelection) SelectionChanged?.Invoke(this, EventArgs.Empty);
         }
 
-        public new void ExpandAll()
-        {
-            base.ExpandAll();
-            foreach (var n in all) RestyleNode(n);
-        }
-
         internal void RestyleNode(TreeListNode node)
         {
             if (node.TreeView != this) return;

@@ -37,7 +37,7 @@ namespace DevExpress.Utils
         }
     }
 
-    public class AppearanceOptions { public bool UseBackColor, UseForeColor, UseBorderColor, UseFont, UseTextOptions; }
+    public class AppearanceOptions { public bool UseBackColor, UseBorderColor, UseTextOptions; }
 
     public class TextOptions
     {
@@ -65,7 +65,6 @@ namespace DevExpress.Utils.Behaviors
     /// <summary>Holds attached behaviours; none are used here, so it only joins the form's component container.</summary>
     public class BehaviorManager : Component, ISupportInitialize
     {
-        public BehaviorManager() { }
         public BehaviorManager(IContainer container) { container?.Add(this); }
         public void BeginInit() { }
         public void EndInit() { }

@@ -34,7 +34,7 @@ namespace LogicNP.FolderViewControl
     }
 
     public class FolderViewCancelEventArgs : FolderViewEventArgs { public bool Cancel { get; set; } }
-    public class BeforeShellCommandExecuteEventArgs : FolderViewCancelEventArgs { public string Verb { get; set; } }
+    public class BeforeShellCommandExecuteEventArgs : FolderViewCancelEventArgs { }
     public class PopupContextMenuEventArgs : FolderViewCancelEventArgs { }
 
     /// <summary>Drag arguments; the start and over events name the effect Effects, the drop event Effect.</summary>
@@ -58,7 +58,7 @@ namespace LogicNP.FolderViewControl
         }
         public string Path { get; }
         public FolderPidl Pidl => new FolderPidl(Path);
-        public bool HasChildren => loaded ? Nodes.Count > 0 : HasSubFolders();
+        public bool HasChildren => Nodes.Count > 0;
         public List<FOVTreeNode> GetChildNodes() { EnsureLoaded(); return Nodes.OfType<FOVTreeNode>().ToList(); }
 
         internal void EnsureLoaded()
