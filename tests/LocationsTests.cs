@@ -440,8 +440,6 @@ namespace Tests
 
         private static TreeList Tree(MainDlg main) => Find<TreeList>(main, "foldersTreeList");
 
-        private static T Find<T>(Control parent, string name) where T : Control => (T)parent.Controls.Find(name, true).Single();
-
         private static void ClickMenu(MainDlg main, string item)
         {
             var barItem = (BarItem)typeof(MainDlg).GetField(item, Private).GetValue(main);

@@ -136,8 +136,6 @@ namespace Tests
             return alone;
         };
 
-        protected static T Find<T>(Control parent, string name) where T : Control => (T)parent.Controls.Find(name, true).Single();
-
         protected static void Click(Control parent, string name) => Find<Button>(parent, name).PerformClick();
 
         /// <summary>

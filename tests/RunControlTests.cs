@@ -32,12 +32,12 @@ namespace Tests
     /// service's classes run by the service-manager stand-in on a thread of this process (the service
     /// program itself always runs unlicensed). ServiceStatus's timer is stepped by the test.
     /// </summary>
-    public class RunControlTests : TempStorageTest
+    public class RunControlTests : ServiceTest
     {
         const int Files = 4;
         static readonly string ServiceName = new Service1(StorageFactory.StorageType._InMemCollectiveStorage).ServiceName;
         static readonly TimeSpan Bound = TimeSpan.FromSeconds(30);
-        readonly string _videos, _oldDirectory = Environment.CurrentDirectory;
+        readonly string _videos;
         readonly ManualResetEventSlim _startGate = new ManualResetEventSlim(true), _stopGate = new ManualResetEventSlim(true);
         readonly MainDlg _main;
         readonly ServiceStatus _status;
@@ -51,8 +51,6 @@ namespace Tests
             _videos = Path.Combine(Folder, "videos");
             for (int i = 0; i < Files; i++)
                 MakeVideo(Path.Combine(_videos, "v" + i + ".mp4"));
-            // The optimiser stand-in is started by bare name from the current folder.
-            Environment.CurrentDirectory = Path.GetDirectoryName(typeof(RunControlTests).Assembly.Location);
 
             IRegisterProduct product = new LicensedProduct();
             var counters = new VideoShared.FileCounterGroups();
@@ -126,7 +124,6 @@ namespace Tests
             }
             _dialogs?.Dispose();
             _main.Dispose();
-            Environment.CurrentDirectory = _oldDirectory;
             base.Dispose();
             Assert.True(stopped, "The hosted service did not stop.");
         }
@@ -294,15 +291,8 @@ namespace Tests
             string state = Path.Combine(Path.GetTempPath(), "ServiceProcessStandIn", ServiceName);
             if (Directory.Exists(state))
                 Directory.Delete(state, true);
-            var counters = new VideoShared.FileCounterGroups();
-            var storage = new StorageFactory().CreateStorage(StorageFactory.StorageType._InMemCollectiveStorage, counters);
-            var coordinator = new DataStorageCoordinator(storage, storage);
             var service = new GatedService(_startGate, _stopGate);
-            var process = new ProcessVideo(new RegistrySettings(new ProductRegistrationInformationProvider().ValidProductVersion));
-            var scanner = new ScannerMVP(coordinator, new JobDataAccessor(storage.DBConnection, counters), service, service,
-                new LocationsModel(new PersistLocations(coordinator), null, null, null), null, counters, process, service, true,
-                product ?? new LicensedProduct(), new ReportGenerator(coordinator));
-            service.SetPresenter(scanner.Presenter);
+            var scanner = WireService(service, product ?? new LicensedProduct(), new VideoShared.FileCounterGroups(), out _);
             if (product is HeldProduct held)
                 held.Presenter = scanner.Presenter;
             // The thread ends, as the service's process would, once the presenter is done with both workers.
@@ -367,12 +357,6 @@ namespace Tests
                 command.CommandText = sql;
                 return command.ExecuteScalar()?.ToString();
             }
-        }
-
-        static string Log()
-        {
-            using (var stream = new FileStream(NXLogger.LogFilePath, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
-                return new StreamReader(stream).ReadToEnd();
         }
 
         static bool SameImage(Bitmap a, Bitmap b) =>

@@ -8,7 +8,6 @@ using System.Threading;
 using SharedCS;
 using SharedCS.FileTypes;
 using SharedCS.FileTypes.Model;
-using SharedCS.Locations.Model;
 using SharedCS.NETSystemWrappers;
 using SharedCS.RegistrationEntry;
 using SharedCS.RegistrationEntry.Model;
@@ -22,23 +21,14 @@ using static SharedCS.Scanner.Model.StorageFactory;
 
 namespace Tests
 {
-    public class ScannerTests : TempStorageTest
+    public class ScannerTests : ServiceTest
     {
         readonly FileCounterGroups _counters = new FileCounterGroups();
-        readonly string _directory = Environment.CurrentDirectory;
         readonly string _root;
 
         public ScannerTests()
         {
-            // ProcessVideo and VideoFileFilter start the optimiser by bare name, found here.
-            Environment.CurrentDirectory = Path.GetDirectoryName(typeof(ScannerTests).Assembly.Location);
             _root = Path.Combine(Folder, "videos");
-        }
-
-        public override void Dispose()
-        {
-            Environment.CurrentDirectory = _directory;
-            base.Dispose();
         }
 
         class Unlicensed : IRegisterProduct
@@ -51,15 +41,8 @@ namespace Tests
         /// </summary>
         (ScannerMVP mvp, VideoService.Service1 view, DBConnection db) Wire(IRegisterProduct product, ICustomFileFilter filter = null)
         {
-            var cfa = new StorageFactory().CreateStorage(StorageType._InMemCollectiveStorage, _counters);
-            var dsc = new DataStorageCoordinator(cfa, cfa);
-            var jda = new JobDataAccessor(cfa.DBConnection, _counters);
             var view = new VideoService.Service1(StorageType._InMemCollectiveStorage);
-            var process = new ProcessVideo(new RegistrySettings(new ProductRegistrationInformationProvider().ValidProductVersion));
-            var mvp = new ScannerMVP(dsc, jda, view, view, new LocationsModel(new PersistLocations(dsc), null, null, null), filter,
-                _counters, process, view, true, product, new ReportGenerator(dsc));
-            view.SetPresenter(mvp.Presenter);
-            return (mvp, view, cfa.DBConnection);
+            return (WireService(view, product, _counters, out var db, filter), view, db);
         }
 
         /// <summary>
@@ -109,16 +92,6 @@ namespace Tests
 
         static List<string> Candidates(DBConnection db) => Column(db, "SELECT path FROM CandidateFileVector INNER JOIN Paths"
             + " ON Paths.id = path_id WHERE run_id = " + LastRun + " ORDER BY path");
-
-        static string Log(long from = 0)
-        {
-            using (var stream = new FileStream(NXLogger.LogFilePath, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
-            using (var reader = new StreamReader(stream))
-            {
-                stream.Seek(from, SeekOrigin.Begin);
-                return reader.ReadToEnd();
-            }
-        }
 
         [Fact]
         public void LicensedRunOptimisesTheVideosAndEndsAsSuccess()
