@@ -1,7 +1,9 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using System.Windows.Forms;
 using SharedCS;
 using SharedCS.About;
@@ -22,6 +24,7 @@ namespace Tests
         private readonly DBConnection _db;
         private readonly DataStorageCoordinator _dsc;
         private readonly JobDataAccessor _jda;
+        private readonly CultureInfo _uiCulture = Thread.CurrentThread.CurrentUICulture;
 
         public ReportsTests()
         {
@@ -37,6 +40,7 @@ namespace Tests
         public override void Dispose()
         {
             _db.Connection.Dispose();
+            Thread.CurrentThread.CurrentUICulture = _uiCulture;
             base.Dispose();
         }
 
@@ -86,6 +90,18 @@ namespace Tests
             return (first, Record("/videos/b", Start2, (ulong)JobStatus.Jobstatus_Aborted, null, ("b1.mp4", 3000, 0, 1000)));
         }
 
+        /// <summary>
+        /// The two runs, recorded under a UI culture with another time separator and read under one
+        /// with another calendar.
+        /// </summary>
+        private (long, long) RecordTwoRunsInOtherCultures()
+        {
+            Thread.CurrentThread.CurrentUICulture = new CultureInfo("fi-FI");
+            var runs = RecordTwoRuns();
+            Thread.CurrentThread.CurrentUICulture = new CultureInfo("th-TH");
+            return runs;
+        }
+
         private static string Shown(DateTime time) => time.ToLongDateString() + " " + time.ToShortTimeString();
 
         private static string Size(ulong bytes) => NumUtils.FormatByteSize(bytes.ToString());
@@ -132,7 +148,7 @@ namespace Tests
         [Fact]
         public void ReportsListsTheEndedRunsNewestFirst()
         {
-            (long first, long second) = RecordTwoRuns();
+            (long first, long second) = RecordTwoRunsInOtherCultures();
             _dsc.NewRun(new List<Location>(), new At(Start2.AddHours(1)));
             _dsc.Clear();
 
@@ -195,7 +211,7 @@ namespace Tests
         [Fact]
         public void ExportAllWritesEveryRunToTheChosenCsvFile()
         {
-            (long first, long second) = RecordTwoRuns();
+            (long first, long second) = RecordTwoRunsInOtherCultures();
             string csv = Path.Combine(Folder, "all.csv");
 
             RunMain(Close<AboutDlg>(), Do(() => Menu("Reports")), On<ReportsDlg>(dlg => Click(dlg, "exportAllButton")), SaveAs(csv),

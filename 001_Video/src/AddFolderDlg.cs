@@ -121,6 +121,7 @@ namespace Video
             imageList.Images.Add(warningImage);
             warningLabel.Appearance.ImageList = imageList;
             warningLabel.Appearance.ImageIndex = 0;
+            Disposed += (sender, e) => { imageList.Dispose(); warningImage.Dispose(); };
             // _resourceAccessor is set by the NXForm base constructor, so this runs after
             // base(accessor).
             warningLabel.Appearance.ForeColor = _resourceAccessor.WarningTextColour;

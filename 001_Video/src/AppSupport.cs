@@ -246,13 +246,13 @@ namespace Video
             {
                // The same status is read twice and each read refreshes from the service, so the
                // second check can see a newer state than the first; only a service still stopped
-               // on both reads reports outstanding work.
+               // on both reads reports outstanding work, and one started since counts as mid-run.
                if (System.ServiceProcess.ServiceControllerStatus.Stopped == _svcController.ServiceControllerStatus)
                {
                   return needOutstandingWork;
                }
 
-               return false;
+               return true;
             }
 
             // Any state other than Stopped counts as mid-run, even with no files or scan left,

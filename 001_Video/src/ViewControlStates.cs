@@ -144,10 +144,11 @@ namespace Video
             _viewControlStatesSetter.SetStatusImageToActive();
         }
 
+        private readonly object dataLock = new object();
+
         public void OnRunRunning()
         {
 
-            object dataLock = new object();
             if (Monitor.TryEnter(dataLock))
             {
                 try

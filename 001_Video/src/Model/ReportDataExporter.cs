@@ -93,7 +93,7 @@ namespace Video.Model
                         sw.WriteLine(CSV_HEADER);
                         foreach(var job_id in jobsIDs)
                         {
-                            // Each call rewrites the command text and adds its own @run_id
+                            // Each call rewrites the command text and replaces the @run_id
                             // parameter on the shared command.
                             WriteToCSV(sw, job_id, cmd);
                         }
@@ -103,8 +103,7 @@ namespace Video.Model
         }
 
         /// <summary>
-        /// Values are joined with plain commas and no quoting, so a folder or path holding a comma
-        /// shifts the columns of that row.
+        /// Values are joined with commas; a text value holding a comma, quote or line break is quoted.
         /// </summary>
         private void WriteToCSV(System.IO.StreamWriter sw, ulong run_id, IDbCommand cmd)
         {
@@ -116,6 +115,7 @@ namespace Video.Model
                 INNER JOIN SelectedRootFolders ON CandidateFileVector.selected_folder_id = SelectedRootFolders.id 
                 WHERE run_id = @run_id";
 
+            cmd.Parameters.Clear();
             ((System.Data.SQLite.SQLiteParameterCollection)cmd.Parameters).AddWithValue("@run_id", run_id);
 
             // Iterate all files form DB
@@ -140,12 +140,13 @@ namespace Video.Model
                     string file_start_datetime = Convert.ToString(reader["file_start_datetime"]);
                     string file_end_datetime = Convert.ToString(reader["file_end_datetime"]);
 
-                    // Stored times must match the pattern exactly, for example "2020-01-31
-                    // 14:05:09Z"; any other form throws and stops the whole export.
+                    // Stored times must match the pattern exactly, whatever the UI culture, for
+                    // example "2020-01-31 14:05:09Z"; any other form throws and stops the whole
+                    // export.
                     DateTime startDateTime = DateTime.ParseExact(file_start_datetime, "yyyy-MM-dd HH:mm:ssZ",
-                                System.Threading.Thread.CurrentThread.CurrentUICulture);
+                                System.Globalization.CultureInfo.InvariantCulture);
                     DateTime endDateTime = DateTime.ParseExact(file_end_datetime, "yyyy-MM-dd HH:mm:ssZ",
-                                System.Threading.Thread.CurrentThread.CurrentUICulture);
+                                System.Globalization.CultureInfo.InvariantCulture);
 
                     // Date and time are split into separate columns and formatted by the current
                     // culture, so the same report can read differently on another machine.
@@ -156,12 +157,17 @@ namespace Video.Model
                     string endTime = endDateTime.ToLongTimeString();
 
                     // Write results to CSV format
-                    sw.WriteLine(run_id + "," + selected_folder + "," + file_path + "," + opt_status_str + ","
+                    sw.WriteLine(run_id + "," + CsvField(selected_folder) + "," + CsvField(file_path) + "," + CsvField(opt_status_str) + ","
                                + size_before + "," + size_after + "," + startDate + "," + startTime + "," + endDate + "," + endTime);
 
                 } // while
             } // using
         } // WriteToCSV
+
+        private static string CsvField(string value)
+        {
+            return value.IndexOfAny(new[] { ',', '"', '\r', '\n' }) < 0 ? value : "\"" + value.Replace("\"", "\"\"") + "\"";
+        }
 
         /// <summary>
         /// Turns the stored status pair into the word shown in the CSV status column.

@@ -38,15 +38,16 @@ namespace Video.Model
                                 UInt64 job_id = Convert.ToUInt64(rd["ID"]);
                                 string start = Convert.ToString(rd["start_datetime"]);
                                 string end = Convert.ToString(rd["end_datetime"]);
-                                // The ':' in the pattern stands for the culture's time separator,
-                                // so the UI culture decides what it matches. A value that fails to
-                                // parse throws and ends the whole read.
+                                // Stored times are read in the invariant culture, whatever the UI
+                                // culture. A value that fails to parse throws and ends the whole
+                                // read.
                                 DateTime startDt
-                                    = DateTime.ParseExact(start, "yyyy-MM-dd HH:mm:ssZ", System.Threading.Thread.CurrentThread.CurrentUICulture.DateTimeFormat);
+                                    = DateTime.ParseExact(start, "yyyy-MM-dd HH:mm:ssZ", System.Globalization.CultureInfo.InvariantCulture.DateTimeFormat);
 
-                                DateTime endDt = DateTime.ParseExact(end, "yyyy-MM-dd HH:mm:ssZ", System.Threading.Thread.CurrentThread.CurrentUICulture.DateTimeFormat);
+                                DateTime endDt = string.IsNullOrEmpty(end) ? DateTime.MinValue
+                                    : DateTime.ParseExact(end, "yyyy-MM-dd HH:mm:ssZ", System.Globalization.CultureInfo.InvariantCulture.DateTimeFormat);
 
-                                // Rows whose end parses to year 1 are left out.
+                                // Rows with no end, or whose end parses to year 1, are left out.
                                 if (endDt.Year != 1) //!!! Means end time is null
                                     _reportsList.Add(new ReportListItem(startDt, endDt, job_id));
                             }

@@ -99,12 +99,12 @@ namespace SharedCS.Scanner.Model
         /// local time.
         /// </summary>
         public static string Time(NowProvider now) =>
-            now.Now.ToUniversalTime().ToString(TimeFormat, CultureInfo.CurrentUICulture);
+            now.Now.ToUniversalTime().ToString(TimeFormat, CultureInfo.InvariantCulture);
 
         /// <summary>
         /// The end time of a run, or a file, not yet ended: it parses as year 1.
         /// </summary>
-        public static string NotEnded => DateTime.MinValue.ToString(TimeFormat, CultureInfo.CurrentUICulture);
+        public static string NotEnded => DateTime.MinValue.ToString(TimeFormat, CultureInfo.InvariantCulture);
 
         public static int Exec(DBConnection db, string sql, params object[] args)
         {
