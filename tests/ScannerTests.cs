@@ -5,6 +5,7 @@ using System.IO;
 using System.Linq;
 using System.ServiceProcess;
 using System.Threading;
+using System.Threading.Tasks;
 using SharedCS;
 using SharedCS.FileTypes;
 using SharedCS.FileTypes.Model;
@@ -93,6 +94,21 @@ namespace Tests
         static List<string> Candidates(DBConnection db) => Column(db, "SELECT path FROM CandidateFileVector INNER JOIN Paths"
             + " ON Paths.id = path_id WHERE run_id = " + LastRun + " ORDER BY path");
 
+        /// <summary>
+        /// Runs in a folder holding an optimiser that writes a short line, more than a pipe holds on
+        /// stderr and then on stdout, and last its output file: the file it was given.
+        /// </summary>
+        void UseVerboseOptimiser()
+        {
+            string folder = Path.Combine(Folder, "verbose");
+            Directory.CreateDirectory(folder);
+            string program = Path.Combine(folder, "NXPVideoOptimizer.exe");
+            File.WriteAllText(program, "#!/bin/sh\necho done\nyes 'a line of diagnostics' | head -n 10000 >&2\n"
+                + "yes 'a line of diagnostics' | head -n 10000\necho \"outfile:$1\"\n");
+            Process.Start("chmod", "+x \"" + program + "\"").WaitForExit();
+            Environment.CurrentDirectory = folder;
+        }
+
         [Fact]
         public void LicensedRunOptimisesTheVideosAndEndsAsSuccess()
         {
@@ -109,6 +125,22 @@ namespace Tests
             Assert.Equal(3ul, report.TotalFiles);
             Assert.Equal((2ul, (ulong)before.Values.Sum(), (ulong)after.Values.Sum()),
                 (report.Success.TotalFileCount, report.OptimizedBeforeCounts.TotalFileSize, report.Success.TotalFileSize));
+        }
+
+        [Fact]
+        public void RunReadsAllTheOptimisersOutputAndKeepsTheOutputFileNamedLast()
+        {
+            var (mvp, view, db) = Wire(new LicensedProduct());
+            mvp.DataStorageCoordinator.SelectedFileExtensions = new List<ExtensionType> { new ExtensionType(FileTypeCategory.MP4, "mp4") };
+            mvp.DataStorageCoordinator.RootIncludedLocations = new List<PersistedLocation> { new PersistedLocation(_root) };
+            Directory.CreateDirectory(_root);
+            File.WriteAllText(Path.Combine(_root, "a.mp4"), "video");
+            UseVerboseOptimiser();
+            mvp.Presenter.OnStart();
+            WaitFor(() => Idle(view) && new ReportsListAccessor(db).ReportsList.Count == 1);
+
+            var report = new ReportDataAccessor(db, _counters, new ReportsListAccessor(db).ReportsList.Single().JobId);
+            Assert.Equal((1ul, 5ul), (report.Success.TotalFileCount, report.Success.TotalFileSize));
         }
 
         [Fact]
@@ -190,6 +222,21 @@ namespace Tests
             Assert.Equal(1, filter.FilterStatus(new NXFileInfo(MakeVideo(Path.Combine(Folder, "a.mp4"), 1))));
             Assert.Equal((long)FileCounterGroups.Groups.FailedParsingContainer, filter.FilterStatus(new NXFileInfo(broken)));
             Assert.Equal((long)FileCounterGroups.Groups.FileNotFound, filter.FilterStatus(new NXFileInfo(broken + ".gone")));
+        }
+
+        [Fact]
+        public async Task FilterReadsAllTheOptimisersOutputAndCountsOneThatCannotStartAsFailedToLaunch()
+        {
+            var filter = new VideoFileFilter();
+            string video = Path.Combine(Folder, "a.mp4");
+            File.WriteAllText(video, "video");
+            UseVerboseOptimiser();
+            var filtered = Task.Run(() => filter.FilterStatus(new NXFileInfo(video)));
+            Assert.Same(filtered, await Task.WhenAny(filtered, Task.Delay(TimeSpan.FromSeconds(30))));
+            Assert.Equal(1, await filtered);
+
+            Environment.CurrentDirectory = Folder;
+            Assert.Equal((long)FileCounterGroups.Groups.FailedToLaunchOptimiserProcess, filter.FilterStatus(new NXFileInfo(video)));
         }
 
         /// <summary>

@@ -358,8 +358,20 @@ namespace VideoShared
 
         enum CounterCategories { Initial = 0, AfterFiltering = 1, AfterOptimisation = 2 };
 
+        /// <summary>
+        /// A state of several flag reasons is expected when each of its reasons is.
+        /// </summary>
         public bool IsExpectedFailure(long state)
         {
+            if (state > (long)Groups.MaxSingleGroup)
+            {
+                for (var currVal = (long)Groups.MaxSingleGroup + 1; currVal < (long)Groups.LastMultipleGroup; currVal *= 2)
+                {
+                    if (0 != (state & currVal) && !IsGroupExpectedError(currVal))
+                        return false;
+                }
+                return true;
+            }
             return (FailureType.Expected == GetFailureTypeForGroup((Groups)state));
         }
 

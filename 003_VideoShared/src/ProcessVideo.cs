@@ -206,19 +206,19 @@ namespace VideoShared
 
 						timer.Start();
 						process.Start();
+						// stderr is read to its end alongside, so the child never blocks on it.
+						process.StandardError.ReadToEndAsync();
 
 						System.IO.StreamReader sReadOut = process.StandardOutput;
-						// ReadLine blocks until the child writes a line or closes stdout. Any
-						// lines still buffered after exit are never read, so an "outfile:" line
-						// written last can be missed.
-						while (!process.HasExited)
+						// ReadLine blocks until the child writes a line or closes stdout. Lines
+						// still buffered when it exits are read before the loop ends, so an
+						// "outfile:" line written last is kept.
+						while (!process.HasExited || !sReadOut.EndOfStream)
 						{
 							string nextLine = sReadOut.ReadLine();
 							if( !string.IsNullOrEmpty( nextLine ) )
 							{
-								// Substring throws on lines shorter than 9 characters. The throw
-								// lands in the catch below and counts as a launch failure.
-								if (nextLine.Substring(0, 9) == "progress:")
+								if (nextLine.StartsWith("progress:", StringComparison.Ordinal))
 								{
 									System.IO.StreamWriter swIn = process.StandardInput;
 									if (_scanPresenter.IsScanCancellationPending() || _scanPresenter.IsAppCancellationPending())
@@ -234,7 +234,7 @@ namespace VideoShared
 									}
 									swIn.Flush();
 								}
-								else if (nextLine.Substring(0, 8) == "outfile:")
+								else if (nextLine.StartsWith("outfile:", StringComparison.Ordinal))
 								{
 									// Keeps the text after "outfile:". For "outfile:C:\a.mp4" this
 									// is "C:\a.mp4". It is used later to read the output size.
@@ -250,10 +250,12 @@ namespace VideoShared
 						// Any exception here, including ones after a successful start, is recorded
 						// as FailedToLaunchOptimiserProcess.
 						doFallBackAttempt = true;
-						var subFsPath = "";
+						var subFsPath = candidateFile.Path;
 						var msg = string.Format("Video process failed to start. Error: {0}", ex.ToString());
 						_jobDataAccessor.SetJobHandledError(subFsPath, msg);
 					}
+					if (process != null)
+						process.Dispose();
 
 					string customCounterName = null;
 					if (doFallBackAttempt)
@@ -298,7 +300,7 @@ namespace VideoShared
 						{
 							outputFileSize = fileSize;
 							NXLogger.LogInfo(String.Format("Compressed file {0}, Reduction = {1}%, Elapsed Time: {2}",
-										candidateFile.Path, (((double)(candidateFile.OriginalFileSize - outputFileSize) / (double)candidateFile.OriginalFileSize) * 100.0d).ToString("N2"), elapsedTimeStr));
+										candidateFile.Path, ((((double)candidateFile.OriginalFileSize - outputFileSize) / (double)candidateFile.OriginalFileSize) * 100.0d).ToString("N2"), elapsedTimeStr));
 							if ((ulong)FileCounterGroups.Groups.RestoreReadOnlyPropertyFailed == fileData)
 							{
 								NXLogger.LogError(String.Format("Failed to restore read-only property for compressed file {0}",

@@ -33,8 +33,13 @@ namespace VideoShared
             // The filter will parse only the metadata to determine if it needs processing by LANLATRO.
             // The same logic will be applied as would during a full processing run.
 
+            _errorOutput = null;
+            _processError = false;
+            System.Threading.Tasks.Task<string> errors;
             try
             {
+                if (_process != null)
+                    _process.Dispose();
                 _process = new Process();
                 _process.StartInfo.FileName = "NXPVideoOptimizer.exe";
                 // The path is quoted so that names with spaces arrive as a single argument.
@@ -43,14 +48,15 @@ namespace VideoShared
                 _process.StartInfo.UseShellExecute = false;
                 _process.StartInfo.CreateNoWindow = true;
                 _process.StartInfo.RedirectStandardError = true;
-                // Stdout is redirected but never read, so a child that writes a lot of output
-                // could block on a full pipe.
                 _process.StartInfo.StandardOutputEncoding = System.Text.Encoding.UTF8;
                 _process.StartInfo.RedirectStandardOutput = true;
                 _process.StartInfo.RedirectStandardInput = true;
                 _process.Start();
 
-                var output = _process.StandardOutput;
+                // Both pipes are read to their end while the child runs, so it never blocks on a
+                // full one; stdout is not used.
+                var output = _process.StandardOutput.ReadToEndAsync();
+                errors = _process.StandardError.ReadToEndAsync();
 
                 // Wait for the process to return
                 while (!_process.HasExited)
@@ -59,21 +65,23 @@ namespace VideoShared
                     // calling WaitForExit and .Stop() simultaneously. This only appears to occur when using y4mpipe
                 }
             }
-            catch (Exception)
+            catch (Exception e)
             {
-                // If Start threw, the process never ran, so the later reads of StandardError and
-                // ExitCode will throw.
+                // If Start threw, the process never ran: the file counts as one the optimiser
+                // failed to launch for.
                 _processError = true;
+                NXLogger.LogDebug(String.Format("Error in NXPVideoOptimizer: {0}", e.Message));
+                return (long)FileCounterGroups.Groups.FailedToLaunchOptimiserProcess;
             }
 
             // Check if there's an error
             var violation = "";
-            // Stderr is only read after exit; any stderr line marks the run as an error.
-            while ((violation = _process.StandardError.ReadLine()) != null)
+            var errorLines = new System.IO.StringReader(errors.Result);
+            // Any stderr line marks the run as an error.
+            while ((violation = errorLines.ReadLine()) != null)
             {
                 _processError = true;
-                // _errorOutput and _processError are fields and are never reset, so text and the
-                // error flag carry over to later files.
+                // _errorOutput and _processError are reset for each file.
                 _errorOutput += "\r\n" + violation;
             }
 

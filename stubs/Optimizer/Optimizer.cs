@@ -121,7 +121,7 @@ namespace Optimizer
             ffmpeg.WaitForExit();
             if (ffmpeg.ExitCode == 0)
                 return Success;
-            // Only one line: the service never reads this pipe, so much more would block.
+            // Only the last line, which says why.
             errorReader.Join();
             Console.Error.WriteLine(lastError);
             return GeneralFailure;
