@@ -85,7 +85,7 @@ namespace VideoService
 				// Setup failures are logged and written to the event log. Main then returns, so
 				// the process exits without the service running.
 				string strExcep = "Service Unhandled Exception: Service Faied to Start: " + e.ToString();
-				NXLogger.LogInfo(strExcep);
+				NXLogger.LogFatal(strExcep);
 				NXEventLogger.LogStopFatal(strExcep);
 			}
 

@@ -255,16 +255,18 @@ namespace VideoService
 		public void Stop()
 		{
 			// This name must match the ServiceName set in InitializeComponent.
-			ServiceController ctl = new ServiceController("NXPowerLite Video");
-			ctl.Refresh();
-			switch (ctl.Status)
+			using (ServiceController ctl = new ServiceController("NXPowerLite Video"))
 			{
-				case ServiceControllerStatus.Stopped:
-				case ServiceControllerStatus.StopPending:
-					break;
-				default:
-					ctl.Stop();
-					break;
+				ctl.Refresh();
+				switch (ctl.Status)
+				{
+					case ServiceControllerStatus.Stopped:
+					case ServiceControllerStatus.StopPending:
+						break;
+					default:
+						ctl.Stop();
+						break;
+				}
 			}
 		}
 

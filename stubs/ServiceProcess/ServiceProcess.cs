@@ -165,7 +165,7 @@ namespace System.ServiceProcess
         }
     }
 
-    public class ServiceController
+    public class ServiceController : Component
     {
         readonly ServiceState _state;
         ServiceControllerStatus? _status;
