@@ -236,8 +236,8 @@ namespace Video
          get
          {
             // continue where we left off if it hadn't finished scanning or there are unprocessed files
-            var filesRemain = 0 < ((SharedCS.Scanner.Model.IStorageFileAccessor)_dataStorageCoordinator).GetCandidateFileUnproccessedCount();
-            var scanRemains = !((SharedCS.Scanner.Model.IStorageDirectoryData)_dataStorageCoordinator).IsScanFinished(false);
+            var filesRemain = 0 < _dataStorageCoordinator.GetCandidateFileUnproccessedCount();
+            var scanRemains = !_dataStorageCoordinator.IsScanFinished(false);
 
             bool needOutstandingWork = scanRemains || filesRemain;
             // if stopped report whether work remains
@@ -311,12 +311,12 @@ namespace Video
                {
                   if (StateChanged(status))
                   {
-                     var filesRemain = 0 < ((SharedCS.Scanner.Model.IStorageFileAccessor)_dataStorageCoordinator).GetCandidateFileUnproccessedCount();
-                     var scanRemains = !((SharedCS.Scanner.Model.IStorageDirectoryData)_dataStorageCoordinator).IsScanFinished(false);
+                     var filesRemain = 0 < _dataStorageCoordinator.GetCandidateFileUnproccessedCount();
+                     var scanRemains = !_dataStorageCoordinator.IsScanFinished(false);
 
                      var resumable = scanRemains || filesRemain;
 
-                     var fatalErrorExists = ((SharedCS.Scanner.Model.IStorageFileAccessor)_dataStorageCoordinator).FatalExceptionThrown();
+                     var fatalErrorExists = _dataStorageCoordinator.FatalExceptionThrown();
                      // A fatal error takes precedence over abort, stop and pause; when it is
                      // raised the abort flag is left set.
                      if (fatalErrorExists && (null != FatalError))
@@ -354,12 +354,12 @@ namespace Video
 
             case ServiceControllerStatus.StopPending:
                {
-                  var filesRemain = 0 < ((SharedCS.Scanner.Model.IStorageFileAccessor)_dataStorageCoordinator).GetCandidateFileUnproccessedCount();
-                  var scanRemains = !((SharedCS.Scanner.Model.IStorageDirectoryData)_dataStorageCoordinator).IsScanFinished(false);
+                  var filesRemain = 0 < _dataStorageCoordinator.GetCandidateFileUnproccessedCount();
+                  var scanRemains = !_dataStorageCoordinator.IsScanFinished(false);
 
                   var resumable = scanRemains || filesRemain;
 
-                  var fatalErrorExists = ((SharedCS.Scanner.Model.IStorageFileAccessor)_dataStorageCoordinator).FatalExceptionThrown();
+                  var fatalErrorExists = _dataStorageCoordinator.FatalExceptionThrown();
 
                   if (StateChanged(status))
                   {
@@ -385,12 +385,12 @@ namespace Video
 
             case ServiceControllerStatus.StartPending:
                {
-                  var filesRemain = 0 < ((SharedCS.Scanner.Model.IStorageFileAccessor)_dataStorageCoordinator).GetCandidateFileUnproccessedCount();
-                  var scanRemains = !((SharedCS.Scanner.Model.IStorageDirectoryData)_dataStorageCoordinator).IsScanFinished(false);
+                  var filesRemain = 0 < _dataStorageCoordinator.GetCandidateFileUnproccessedCount();
+                  var scanRemains = !_dataStorageCoordinator.IsScanFinished(false);
 
                   var resumable = scanRemains || filesRemain;
 
-                  var fatalErrorExists = ((SharedCS.Scanner.Model.IStorageFileAccessor)_dataStorageCoordinator).FatalExceptionThrown();
+                  var fatalErrorExists = _dataStorageCoordinator.FatalExceptionThrown();
 
                   if (StateChanged(status))
                   {

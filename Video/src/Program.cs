@@ -108,7 +108,7 @@ namespace Video
                 return;
             }
             {
-                ResourceAccessor physVid_ = new ResourceAccessor();
+                ResourceAccessor resourceAccessor = new ResourceAccessor();
                 NXLogger.LogInfo("Starting up");
 
                 Assembly exeAssembly = Assembly.GetExecutingAssembly();
@@ -129,7 +129,7 @@ namespace Video
                 // The default storage is the database. Command-line arguments can change it below.
                 _storageTypeTrait = SharedCS.Scanner.Model.StorageFactory.StorageType.DB;
                 _useServiceTrait = true;
-                bool useDummy = true;
+                bool useProcessVideo = true;
                 // With two arguments, the first chooses the storage type and the second may
                 // contain -d. Matching uses Contains, so "memdb" must be tested before "mem" and
                 // "db". Any other number of arguments keeps the defaults.
@@ -137,7 +137,7 @@ namespace Video
                 {
                     if (args[1].Contains("-d"))
                     {
-                        useDummy = false;
+                        useProcessVideo = false;
                     }
                     if (args[0].Contains("mem") && args[0].Contains("db"))
                     {
@@ -170,7 +170,7 @@ namespace Video
                     }
                     else if (args[0].Contains("-d"))
                     {
-                        useDummy = false;
+                        useProcessVideo = false;
                     }
                     else if (args[0].Contains("-h") || args[0].Contains("--help"))
                     {
@@ -196,7 +196,7 @@ namespace Video
                     RegistrationPersistence regPersRegStatService = new RegistrationPersistence(regProdInfoProv);
                     _iRegisterProductModel = new Registration(regProdInfoProv, regPassVerifer, regPersRegStatService);
                     
-                    _mainDlg = new MainDlg(physVid_, _iRegisterProductModel);
+                    _mainDlg = new MainDlg(resourceAccessor, _iRegisterProductModel);
 
                     _settingsProfAccessor = new SettingsProfilesAccessor();
                     _fileTypesProfAccessor = new FileTypesProfilesAccessor();
@@ -223,7 +223,7 @@ namespace Video
                     // the first load updates the presenter and the view states.
                     _locsModel.InitialiseLocations();
 
-                    _reportsDlg = new ReportsDlg(physVid_);
+                    _reportsDlg = new ReportsDlg(resourceAccessor);
                     ReportsListAccessor reportsListAccessor = new ReportsListAccessor(cfa.DBConnection);
                     _reportsPresenter = new Video.Presenter.Reports(_reportsDlg, reportsListAccessor, cfa.DBConnection);
                     _mainDlg.ReportsClicked += _reportsPresenter.OnShowDialog;
@@ -271,8 +271,8 @@ namespace Video
                     _mainDlg.LaunchPreferencesDlgClicked += _prefsMVP.OnShowDialog;
                     fileTypesModel.FileTypesProfilesChanged += persistentGlobalUserFileTypes.OnUpdatePersistedFileTypes;
 
-                    _enterRegistrationDlg = new EnterRegistrationDlg(physVid_);
-                    EnterRegistration regPresenter = new EnterRegistration(_enterRegistrationDlg, _iRegisterProductModel, physVid_);
+                    _enterRegistrationDlg = new EnterRegistrationDlg(resourceAccessor);
+                    EnterRegistration regPresenter = new EnterRegistration(_enterRegistrationDlg, _iRegisterProductModel, resourceAccessor);
                     _enterRegistrationDlg.OkClicked += regPresenter.OnDoRegistration;
                     // Runs after the registration handler, so the view is refreshed with the new
                     // registration state.
@@ -291,23 +291,23 @@ namespace Video
                     version += separator;
                     version += System.Reflection.Assembly.GetExecutingAssembly().GetName().Version.Build.ToString();
 
-                    AboutMVPDelegate aboutPres = new AboutMVPDelegate(_iRegisterProductModel, physVid_, productTitle, false, version, copyrightNotice, false);
+                    AboutMVPDelegate aboutPres = new AboutMVPDelegate(_iRegisterProductModel, resourceAccessor, productTitle, false, version, copyrightNotice, false);
                     _mainDlg.AboutMenuClicked += aboutPres.OnAbout;
                     aboutPres.EnterNewKeyClicked += regPresenter.OnEnterRegistrationCode;
                     aboutPres.EnterCodeClicked += regPresenter.OnEnterRegistrationCode;
-                    SharedCS.LicenceDialog.LicenceDialogMVP licenceMVP = new SharedCS.LicenceDialog.LicenceDialogMVP(new VideoLicenceProvider(), physVid_, (IConfigWrapper)null);
+                    SharedCS.LicenceDialog.LicenceDialogMVP licenceMVP = new SharedCS.LicenceDialog.LicenceDialogMVP(new VideoLicenceProvider(), resourceAccessor, null);
                     aboutPres.ShowLicenceButtonClicked += licenceMVP.OnShowLicence;
 
-                    // Create and set ICustomApplicationProcess _process;
-                    ICustomApplicationProcess _process = null;
-                    if (useDummy == true)
+                    // Create and set ICustomApplicationProcess process;
+                    ICustomApplicationProcess process = null;
+                    if (useProcessVideo == true)
                     {
                         IRegistrySettings vidReg = new RegistrySettings(regProdInfoProv.ValidProductVersion);
-                        _process = new ProcessVideo(vidReg);
+                        process = new ProcessVideo(vidReg);
                     }
                     else
                     {
-                        _process = new DummyProcess();
+                        process = new DummyProcess();
                     }
 
                     _reportGenerator = new ReportGenerator(_dataStorageCoordinator);
@@ -325,7 +325,7 @@ namespace Video
                     _runCompleteReportPresenter = new RunComplete(_mainDlg);
                     _runCompleteReportPresenter.ViewReportClicked += _reportsPresenter.OnShowDialog;
 
-                    _scannerMVP = new ScannerMVP(_dataStorageCoordinator, _jobDataAccessor, _mainDlg, _mainDlg, _locsModel, videoFileFilter, fileCounterGroups, _process, null, 
+                    _scannerMVP = new ScannerMVP(_dataStorageCoordinator, _jobDataAccessor, _mainDlg, _mainDlg, _locsModel, videoFileFilter, fileCounterGroups, process, null, 
                         _useServiceTrait, _iRegisterProductModel, _reportGenerator);
                     // Without the service, Start goes straight to the in-process scanner. With the
                     // service, Start and the run-state events go through the service controller.
@@ -429,21 +429,19 @@ namespace Video
         private static void EndRun()
         {
             NowProvider now = new NowProvider();
-            // This value is passed to EndRun for a run that ends through a confirmed stop. The
-            // fatal-error path passes a different value.
-            ulong completedAppInstance = 2;
-            _jobDataAccessor.EndRun(now, completedAppInstance); // This is needed to update within db the endtime and runner.
+            // A run that ends through a confirmed stop is ended as aborted. The fatal-error path
+            // ends it as failed.
+            _jobDataAccessor.EndRun(now, (ulong)JobStatus.Jobstatus_Aborted); // This is needed to update within db the endtime and runner.
         }
 
         private static void ShowRunCompleteView()
         {
-            List<ulong> pros = null;
-            pros = _dataStorageCoordinator.GetProgress();
+            List<ulong> progress = _dataStorageCoordinator.GetProgress();
             // The progress list is indexed by InfoTypes positions. These reads need the list to
             // hold at least as many entries as the highest index used, or they throw.
-            _ = pros.ToArray()[(int)InfoTypes.EXTENSIONSIZE];
-            _ = pros.ToArray()[(int)InfoTypes.MP4SEGMENTSSAVE];
-            ulong reclaim = pros.ToArray()[(int)InfoTypes.RESULTSSIZE];
+            _ = progress.ToArray()[(int)InfoTypes.EXTENSIONSIZE];
+            _ = progress.ToArray()[(int)InfoTypes.MP4SEGMENTSSAVE];
+            ulong reclaim = progress.ToArray()[(int)InfoTypes.RESULTSSIZE];
 
             // The suppress flag is used up by one notification: it is cleared here, so only the
             // next stop or abort is silenced.
@@ -487,17 +485,17 @@ namespace Video
 
         public static void StopConfirmed()
         {
-            bool bw_busy_ = _mainDlg.IsBackgroundWorkerScanBusy();
-            bool bw_app_busy_ = _mainDlg.IsBackgroundWorkerAppBusy();
+            bool isScanWorkerBusy = _mainDlg.IsBackgroundWorkerScanBusy();
+            bool isAppWorkerBusy = _mainDlg.IsBackgroundWorkerAppBusy();
             // Without the service, the in-process scanner aborts using the background workers'
             // busy states. With the service, the service is stopped instead.
             if (_useServiceTrait == false)
             {
-                _scannerMVP.Presenter.OnAborted(bw_busy_, bw_app_busy_);
+                _scannerMVP.Presenter.OnAborted(isScanWorkerBusy, isAppWorkerBusy);
             }
             else
             {
-                Program.AbortService(bw_busy_, bw_app_busy_);
+                Program.AbortService(isScanWorkerBusy, isAppWorkerBusy);
             }
         }
 
@@ -567,12 +565,9 @@ namespace Video
                 NowProvider now = new NowProvider();
                 _scannerMVP.JobDataAccessor.SetJobEvent(JobEventNames.JobEventName.Abort.ToString(), now);
 
-                // End run in database.
-                NowProvider nowProv = new NowProvider();
-                // This value is passed to EndRun for a run that ends in error, so the run can be
+                // End run in database. A run that ends in error is ended as failed, so it can be
                 // told apart from one stopped by the user.
-                ulong erroredAppInstance = 3;
-                _jobDataAccessor.EndRun(nowProv, erroredAppInstance);
+                _jobDataAccessor.EndRun(now, (ulong)JobStatus.Jobstatus_Failed);
 
                 // Run has ended.
                 // Generate report.
@@ -622,9 +617,9 @@ namespace Video
         /// </summary>
         public static void SetJobUnhandledError(Exception ex)
         {
-            string erroreMessage = ex.ToString();
+            string errorMessage = ex.ToString();
             NowProvider now = new NowProvider();
-            _jobDataAccessor.SetJobUnhandledError(now, erroreMessage);
+            _jobDataAccessor.SetJobUnhandledError(now, errorMessage);
         }
 
         public static void FatalErrorMessageDlg(Exception ex, string fatalErrorMsgContent)

@@ -154,16 +154,15 @@ namespace Video
                 try
                 {
                     // Get total number of transcoded files
-                    List<ulong> transcoded_count = null;
                     // GetProgress must return at least four values in this order: transcoded
                     // count, total files, bytes saved, size. A shorter list throws on indexing.
-                    transcoded_count = _dataStorageCoordinator.GetProgress();
-                    ulong tanscodedFiles = transcoded_count.ToArray()[0];
-                    ulong totalFilesCount = transcoded_count.ToArray()[1];
-                    ulong saving = transcoded_count.ToArray()[2];
-                    ulong size = transcoded_count.ToArray()[3];
+                    List<ulong> progress = _dataStorageCoordinator.GetProgress();
+                    ulong transcodedFiles = progress.ToArray()[0];
+                    ulong totalFilesCount = progress.ToArray()[1];
+                    ulong saving = progress.ToArray()[2];
+                    ulong size = progress.ToArray()[3];
                     
-                    string convertToGB = NumUtils.FormatByteSize(saving.ToString());
+                    string formattedSaving = NumUtils.FormatByteSize(saving.ToString());
                     string formattedSize = NumUtils.FormatByteSize(size.ToString());
 
                     string status = null;
@@ -172,17 +171,17 @@ namespace Video
                     {
                         status = Properties.Resources.NoFilesFoundYet;
                     }
-                    else if (tanscodedFiles < totalFilesCount)
+                    else if (transcodedFiles < totalFilesCount)
                     {
                         // Shows the file in progress, one past those finished, so 3 done of 10
                         // reads "4/10".
-                        status = string.Format(Resources.StatusBarProcessingFiles, tanscodedFiles + 1, totalFilesCount, convertToGB, formattedSize);
+                        status = string.Format(Resources.StatusBarProcessingFiles, transcodedFiles + 1, totalFilesCount, formattedSaving, formattedSize);
                     }
-                    else if (tanscodedFiles == totalFilesCount)
+                    else if (transcodedFiles == totalFilesCount)
                     {
                         // Once all are done the count is not bumped, so 10 of 10 reads "10/10"
                         // rather than "11/10".
-                        status = string.Format(Resources.StatusBarProcessingFiles, tanscodedFiles, totalFilesCount, convertToGB, formattedSize);
+                        status = string.Format(Resources.StatusBarProcessingFiles, transcodedFiles, totalFilesCount, formattedSaving, formattedSize);
                     }
 
                     _statusView.SetStatusText(status);
