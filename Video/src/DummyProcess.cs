@@ -45,8 +45,8 @@ namespace Video
         public void DoCustomProcess()
         {
             CandidateFile candidateFile = new CandidateFile();
-            // Counts processed files, despite its name; every third file is made to fail.
-            int folderCount = 1;
+            // Counts processed files; every third file is made to fail.
+            int fileCount = 1;
             while (true) // Our analysis loop
             {
                 candidateFile = this._storageFileAccessor.GetNextCandidateFile();
@@ -82,16 +82,15 @@ namespace Video
                     NXLogger.LogTrace("Exit: Optimizer Background Worker");
                     break;
                 }
-                UInt64 procState = 1;
                 NowProvider nowProvider = new NowProvider();
-                // State 1 marks the file as taken before the simulated work starts.
-                this._storageFileAccessor.SetCandidateFileProcessState(candidateFile.ID, procState, nowProvider);
+                // InProgress marks the file as taken before the simulated work starts.
+                this._storageFileAccessor.SetCandidateFileProcessState(candidateFile.ID, (UInt64)MachineOptStatus.InProgress, nowProvider);
 
                 // In dummy process we do the following:
                 // Every file in process will have sleep of 2 seconds
                 // Every 1/3 file will get a random error code
                 // Other 2/3 files will have 60% reduction
-                const UInt64 E_GENERIC_FAILURE = 207;
+                const UInt64 E_USER_CANCELLED = 207;
                 var stopwatch = new Stopwatch();
                 stopwatch.Start();
                 // Every file takes at least 2 seconds, so the logged elapsed time is never below
@@ -99,7 +98,7 @@ namespace Video
                 System.Threading.Thread.Sleep(2000);
                 UInt64 errorCode = 0;
                 UInt64 newSize = 0;
-                if ((folderCount % 3) == 0)
+                if ((fileCount % 3) == 0)
                 {
                     // Next(200, 225) returns 200 to 224, so 207 can come up.
                     Random rnd = new Random();
@@ -120,9 +119,8 @@ namespace Video
                     ts.Milliseconds / 10);
                 if (0 != errorCode)
                 {
-                    var strError = this._customCounters.GetName((long)errorCode, isRemoveHResult: true, withErrorCode: true);
                     NXLogger.LogInfo(String.Format("Failed to compress file {0}, Error Code: {1}({2}), Elapsed Time: {3}",
-                        candidateFile.Path, errorCode, this._customCounters.GetName((long)errorCode, isRemoveHResult: true, withErrorCode: true), elapsedTime));
+                        candidateFile.Path, errorCode, this._customCounters.GetName((long)errorCode, mapValue: true, getInternalName: true), elapsedTime));
                 }
                 else
                 {
@@ -134,10 +132,10 @@ namespace Video
                 }
 
                 // A file that ends with 207 gets no result stored, so it stays in state 1.
-                if (errorCode != E_GENERIC_FAILURE)
+                if (errorCode != E_USER_CANCELLED)
                 {
-                    // Group 0 is kept for success; failures map the exit code to a counter group.
-                    UInt64 FileCounterGroupID = 0;
+                    // OPT_SUCCESS is kept for success; failures map the exit code to a counter group.
+                    UInt64 FileCounterGroupID = (UInt64)VideoOptCounters.OPT_SUCCESS;
                     // set the counter group id according to the return value.
                     if (0 != errorCode)
                     {
@@ -156,7 +154,7 @@ namespace Video
                     break;
                 }
 
-                folderCount++;
+                fileCount++;
 
                 // End of one unit work (read from CandidaFile cache) until cache is empty
             }

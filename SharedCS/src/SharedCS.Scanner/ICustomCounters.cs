@@ -11,7 +11,7 @@ namespace SharedCS.Scanner
     /// </summary>
     public interface ICustomCounters
     {
-        string GetName(long state, bool isRemoveHResult = false, bool withErrorCode = false);
+        string GetName(long state, bool mapValue = false, bool getInternalName = false);
         bool IsExpectedFailure(long state);
         void LogCounters(Dictionary<string, IFileCounters> counters, bool useLogDebug, bool useSeparators);
 
