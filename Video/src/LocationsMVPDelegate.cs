@@ -39,7 +39,7 @@ namespace Video {
         }
 
         public void OnAddMultipleFolders() {
-            SetupIfAddMultipeFoldersDialogNecessary();
+            SetUpAddMultipleFoldersDlgIfNecessary();
             _addMultLocPres.OnShowDialogAndAddMultipleLocations();
         }
 
@@ -47,7 +47,7 @@ namespace Video {
             // Dropped paths go straight to the presenter's OnAcceptPaths, the same handler the
             // dialog's OkClicked event uses, so this path does not show the multiple-folders
             // dialog.
-            SetupIfAddMultipeFoldersDialogNecessary();
+            SetUpAddMultipleFoldersDlgIfNecessary();
             _addMultLocPres.OnAcceptPaths(locations);
         }
 
@@ -76,7 +76,7 @@ namespace Video {
             }
         }
 
-        void SetupIfAddMultipeFoldersDialogNecessary(){
+        void SetUpAddMultipleFoldersDlgIfNecessary(){
             CheckResourceAccessor();
             if (_addMultipleLocDlg == null) {
                 _addMultipleLocDlg = new AddMultipleFoldersDlg(_resourceAccessor);

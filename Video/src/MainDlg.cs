@@ -155,7 +155,6 @@ namespace Video
             // added straight after its root. Unlike the exclude variant there is no guard: if no
             // root has been added yet, the list is null or empty and this line throws.
             TreeListNode node = foldersTreeList.AppendNode(new object[] { locDisp.Location.Path, locDisp.FileTypesProfName, locDisp.SettingsProfName }, _listParentRootNodes[_listParentRootNodes.Count - 1]);
-            node.Tag = locDisp;
 
             node.ImageIndex = (int)imgIndex;    // Set Icon of node
             node.SelectImageIndex = (int)imgIndex;    // Set Icon of node
@@ -479,7 +478,7 @@ namespace Video
         }
         #endregion
 
-        private void button1_Click(object sender, EventArgs e)
+        private void buttonAddRule_Click(object sender, EventArgs e)
         {
             if (AddSubFolderRuleBtnClicked != null)
             {
@@ -685,8 +684,7 @@ namespace Video
             // There's no way to inquire about a Form within a modal state, but any dialog that gets
             //  created as a result to launching a modal dialog will take focus.   So this system is
             //  the way to examine that.
-            bool result = ((this.Visible) && (!this.CanFocus));
-            return result;
+            return this.Visible && !this.CanFocus;
         }
 
         // Event handler to paint the node a different color if the path doesn't exist
@@ -723,14 +721,13 @@ namespace Video
                 // Only dropped items that are directories are forwarded. Plain files are filtered
                 // out, and the event is raised even when the resulting array is empty.
                 string[] files = (string[])e.Data.GetData(DataFormats.FileDrop);
-                List<string> availableDirarr = new List<string>();
+                List<string> directories = new List<string>();
                 foreach (string f in files)
                 {
                     if (IsDirectory(f))
-                        availableDirarr.Add(f);
+                        directories.Add(f);
                 }
-                string[] availableDirarrs = availableDirarr.ToArray();
-                AddMultipleFoldersDropped(availableDirarrs);
+                AddMultipleFoldersDropped(directories.ToArray());
             }
         }
 
@@ -742,7 +739,6 @@ namespace Video
 
                 foreach (string file in files)
                 {
-                    FileAttributes attr = File.GetAttributes(file);
                     if (IsDirectory(file))
                     {
                         // Copy is allowed as soon as one directory is found. If none are found,
@@ -895,7 +891,7 @@ namespace Video
             resources.ApplyResources(this.buttonAddRule, "buttonAddRule");
             this.buttonAddRule.AutoWidthInLayoutControl = true;
             this.buttonAddRule.Name = "buttonAddRule";
-            this.buttonAddRule.Click += new System.EventHandler(this.button1_Click);
+            this.buttonAddRule.Click += new System.EventHandler(this.buttonAddRule_Click);
             // 
             // _mainDlgTimer
             // 

@@ -154,25 +154,25 @@ namespace Video
         /// <summary>
         /// These raise the date-filter events, but no control in this form subscribes to them.
         /// </summary>
-        private void dummy_method1(object sender, EventArgs e)
+        private void OnImgOptOlderThanChanged(object sender, EventArgs e)
         {
             if (null != ImgOptOlderThanChanged)
                 ImgOptOlderThanChanged();
         }
 
-        private void dummy_method2(object sender, EventArgs e)
+        private void OnImgOptOlderThanCheckChanged(object sender, EventArgs e)
         {
             if (null != ImgOptOlderThanCheckChanged)
                 ImgOptOlderThanCheckChanged();
         }
 
-        private void dummy_method3(object sender, EventArgs e)
+        private void OnImgOptNewerThanChanged(object sender, EventArgs e)
         {
             if (null != ImgOptNewerThanChanged)
                 ImgOptNewerThanChanged();
         }
 
-        private void dummy_method4(object sender, EventArgs e)
+        private void OnLimitFilesByDateChanged(object sender, EventArgs e)
         {
             if (null != LimitFilesByDateChanged)
                 LimitFilesByDateChanged();
