@@ -44,13 +44,11 @@ namespace Video.Model
     {
       lock (_db.LockObj)
       {
-        var jobId = _jobId;
-
         using (var command = _db.Connection.CreateCommand())
         {
           // fill selected extension list
           command.CommandText = "SELECT extension FROM JobExtensions WHERE run_id = @run_id";
-          command.Parameters.AddWithValue("@run_id", jobId);
+          command.Parameters.AddWithValue("@run_id", _jobId);
           _selectedExtensions = new List<string>();
           using (IDataReader reader = command.ExecuteReader())
           {
@@ -68,7 +66,7 @@ namespace Video.Model
                               INNER JOIN Paths ON CandidateFileVector.path_id = Paths.id
                               WHERE run_id = @run_id";
 
-          command.Parameters.AddWithValue("@run_id", jobId);
+          command.Parameters.AddWithValue("@run_id", _jobId);
 
           ulong mp4FileCount = 0;
           ulong mp4FileSize = 0;
@@ -130,7 +128,7 @@ namespace Video.Model
                               WHERE run_id = @run_id 
                               AND opt_status != 0 
                               ORDER BY opt_status";
-          command.Parameters.AddWithValue("@run_id", jobId);
+          command.Parameters.AddWithValue("@run_id", _jobId);
           var expectedFailures = new Dictionary<long, string>();
           var unexpectedFailures = new Dictionary<long, string>();
           using (var reader = command.ExecuteReader())
@@ -138,9 +136,9 @@ namespace Video.Model
             while (reader.Read())
             {
               var key = Convert.ToInt64(reader["opt_status"]);
-              // Status 117 goes into neither dictionary, so files with it count as neither skipped
-              // nor failed.
-              if (key != 117)
+              // RestoreReadOnlyPropertyFailed goes into neither dictionary, so files with it count
+              // as neither skipped nor failed.
+              if (key != (long)VideoShared.FileCounterGroups.Groups.RestoreReadOnlyPropertyFailed)
               {
                 // When _customCounters is null, no status is classified, and Skipped and
                 // ErrorFiles stay at zero.
@@ -170,7 +168,7 @@ namespace Video.Model
               // exclude Success rows as they don't belong to skipped files
               command.CommandText = @"SELECT COUNT(1) as error_file_count, COALESCE(SUM(size_before), 0) as error_file_size 
                 FROM CandidateFileVector WHERE run_id = @run_id AND opt_status = @opt_status";
-              command.Parameters.AddWithValue("@run_id", jobId);
+              command.Parameters.AddWithValue("@run_id", _jobId);
               command.Parameters.AddWithValue("@opt_status", errorStatus.Key);
               using (var reader = command.ExecuteReader(CommandBehavior.SingleRow))
               {
@@ -206,7 +204,7 @@ namespace Video.Model
               // exclude Success rows as they don't belong to error files
               command.CommandText = @"SELECT COUNT(1) as error_file_count, COALESCE(SUM(size_before), 0) as error_file_size 
                 FROM CandidateFileVector WHERE run_id = @run_id AND opt_status = @opt_status";
-              command.Parameters.AddWithValue("@run_id", jobId);
+              command.Parameters.AddWithValue("@run_id", _jobId);
               command.Parameters.AddWithValue("@opt_status", errorStatus.Key);
               using (var reader = command.ExecuteReader(CommandBehavior.SingleRow))
               {
@@ -242,7 +240,7 @@ namespace Video.Model
             FROM CandidateFileVector 
             WHERE run_id = @run_id 
             AND (opt_status = 0 OR opt_status = @restoreReadOnlyFailed)";
-          command.Parameters.AddWithValue("@run_id", jobId);
+          command.Parameters.AddWithValue("@run_id", _jobId);
           command.Parameters.AddWithValue("@restoreReadOnlyFailed", VideoShared.FileCounterGroups.Groups.RestoreReadOnlyPropertyFailed);
           using (IDataReader reader = command.ExecuteReader(CommandBehavior.SingleRow))
           {
@@ -475,8 +473,8 @@ namespace Video.Model
             {
               while (reader.Read())
               {
-                var id = Convert.ToString(reader["path"]);
-                selectedRootFolders.Add(id);
+                var path = Convert.ToString(reader["path"]);
+                selectedRootFolders.Add(path);
               }
             }
           }
@@ -505,8 +503,8 @@ namespace Video.Model
             {
               while (reader.Read())
               {
-                var id = Convert.ToString(reader["path"]);
-                selectedExcludedFolders.Add(id);
+                var path = Convert.ToString(reader["path"]);
+                selectedExcludedFolders.Add(path);
               }
             }
           }

@@ -141,10 +141,10 @@ namespace Video.Model
             str += br;
             str += Properties.Resources.ReportSummarySelectedFolders;
             str += br;
-            List<string> data = ds.SelectedRootFolders;
-            foreach (string i in data)
+            List<string> selectedFolders = ds.SelectedRootFolders;
+            foreach (string folder in selectedFolders)
             {
-                str = str + "\t" + i;
+                str = str + "\t" + folder;
                 str += br;
             }
 
@@ -157,9 +157,9 @@ namespace Video.Model
                 str += Properties.Resources.ReportSummaryExcludedFolders;
                 str += br;
 
-                foreach (string i in excluded)
+                foreach (string folder in excluded)
                 {
-                    str = str + "\t" + i;
+                    str = str + "\t" + folder;
                     str += br;
                 }
                 str += br;
@@ -175,14 +175,14 @@ namespace Video.Model
 
             List<string> exts = ds.SelectedExtensions;
             string exts_str = "";
-            int i1 = 0;
+            int extCount = 0;
             // Joins extensions upper-cased with ", " between them and none after the last, e.g.
             // mp4 and mov give "MP4, MOV".
             foreach (string ext in exts)
             {
                 exts_str += ext.ToUpper();
-                i1++;
-                if (i1 < exts.Count)
+                extCount++;
+                if (extCount < exts.Count)
                 {
                     exts_str = exts_str + ", ";
                 }

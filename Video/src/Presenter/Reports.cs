@@ -44,8 +44,8 @@ namespace Video.Presenter
         /// </summary>
         public void OnSelectedReportChanged(ulong jobid, string startdatetime, string enddatetime)
         {
-            ReportSummaryGenerator x = new ReportSummaryGenerator(_db);
-            string report = x.FormattedText(jobid, startdatetime, enddatetime);
+            ReportSummaryGenerator summaryGenerator = new ReportSummaryGenerator(_db);
+            string report = summaryGenerator.FormattedText(jobid, startdatetime, enddatetime);
             _view.LoadReportSummary(report);
         }
 
