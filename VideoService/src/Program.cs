@@ -62,12 +62,12 @@ namespace VideoService
                 bool showReportAndStop = true;
                 SharedCS.IReportGenerator reportGenerator = new ReportGenerator(_dataStorageCoordinator);
 
-                ScannerMVP _scannerMVP  = new ScannerMVP( _dataStorageCoordinator, _jobDataAccessor, service1, service1, _locsModel, customFilter, counters, process, 
-                    (IService)service1, showReportAndStop, (IRegisterProduct)registration, reportGenerator );
+                ScannerMVP scannerMVP  = new ScannerMVP( _dataStorageCoordinator, _jobDataAccessor, service1, service1, _locsModel, customFilter, counters, process, 
+                    service1, showReportAndStop, (IRegisterProduct)registration, reportGenerator );
 
                 // The presenter must be set before ServiceBase.Run, because OnStart uses it
                 // straight away.
-                service1.SetPresenter(_scannerMVP.Presenter);
+                service1.SetPresenter(scannerMVP.Presenter);
 
 				ServiceBase[] ServicesToRun = new ServiceBase[] 
 					{ 

@@ -39,7 +39,7 @@ namespace VideoService
             // Locations from the first start argument are applied only when storage is not the
             // in-memory kind. With no arguments, the presenter keeps whatever locations it already
             // holds.
-            if ((int)StorageType._InMemCollectiveStorage != (int)_storageTypeTrait && 0 < args.Length)
+            if (StorageType._InMemCollectiveStorage != _storageTypeTrait && 0 < args.Length)
             {
                 // The argument must be a JSON array of Location objects. Malformed JSON throws
                 // here, before the presenter is started.

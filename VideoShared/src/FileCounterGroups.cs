@@ -288,8 +288,7 @@ namespace VideoShared
 				return Resources.Success;
 			}
 
-            var enumVal = singleState;
-            var cnt = _counterGroups.Find(grp => grp.Group == enumVal);
+            var cnt = _counterGroups.Find(grp => grp.Group == singleState);
 			if (cnt != null)
 			{
 				return cnt.ToString();
@@ -309,10 +308,10 @@ namespace VideoShared
 
 			for (var currVal = (long) Groups.MaxSingleGroup + 1; currVal < (long)Groups.LastMultipleGroup; currVal *= 2)
 			{
-				var currStuff = (Groups) currVal;
+				var currGroup = (Groups) currVal;
 				if (0 != (state & currVal))
 				{
-					retVal += GetDisplayNameForGroup(currStuff, getInternalName) + ",";
+					retVal += GetDisplayNameForGroup(currGroup, getInternalName) + ",";
 				}
 			}
 
@@ -430,8 +429,8 @@ namespace VideoShared
                 return;
             }
 
-            // The indexes 0, 1 and 2 follow the CounterCategories values, and the sections are
-            // logged in that order.
+            // The indexes follow the CounterCategories values, and the sections are logged in
+            // that order.
             List<string>[] countersByCategory = { 
                 new List<string> { }, // InitialCounter
                 new List<string> { }, // IntermediateCounter
@@ -443,15 +442,15 @@ namespace VideoShared
                 switch (GetCounterCategory(key))
                 {
                     case CounterCategories.Initial:
-                        countersByCategory[0].Add(key); break;
+                        countersByCategory[(int)CounterCategories.Initial].Add(key); break;
                     case CounterCategories.AfterFiltering:
-                        countersByCategory[1].Add(key); break;
+                        countersByCategory[(int)CounterCategories.AfterFiltering].Add(key); break;
                     case CounterCategories.AfterOptimisation:
-                        countersByCategory[2].Add(key); break;
+                        countersByCategory[(int)CounterCategories.AfterOptimisation].Add(key); break;
                 }
             }
 
-            foreach (var key in countersByCategory[0]) //initial
+            foreach (var key in countersByCategory[(int)CounterCategories.Initial]) //initial
             {
                 LogCounterDetails( useLogDebug, key, counters );
             }
@@ -477,7 +476,7 @@ namespace VideoShared
                 DrawSeparator( useLogDebug );
             }
 
-            foreach (var key in countersByCategory[1]) //Intermediate
+            foreach (var key in countersByCategory[(int)CounterCategories.AfterFiltering]) //Intermediate
             {
                 LogCounterDetails(useLogDebug, key, counters );
             }
@@ -487,7 +486,7 @@ namespace VideoShared
                 DrawSeparator(useLogDebug);
             }
 
-            foreach (var key in countersByCategory[2]) //Output
+            foreach (var key in countersByCategory[(int)CounterCategories.AfterOptimisation]) //Output
             {
                 LogCounterDetails(useLogDebug, key, counters );
             }

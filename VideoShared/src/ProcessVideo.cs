@@ -33,10 +33,9 @@ namespace VideoShared
 
             try
             {
-                var appData = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData);
-                string scanDocumentPath = Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location);
+                string exeFolder = Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location);
 
-                value = File.Exists(scanDocumentPath + "\\" + "disableStrictFiltering");
+                value = File.Exists(exeFolder + "\\" + "disableStrictFiltering");
             }
             catch (Exception)
             {
@@ -158,17 +157,16 @@ namespace VideoShared
 					}
 					// Marks the file as in progress before launch, so it is recorded as taken even
 					// if the launch fails.
-					ulong candidateStateInProgress = 1;
 				    var nowTimeProvider = new NowProvider();
-                    _storageFileAccessor.SetCandidateFileProcessState(candidateFile.ID, candidateStateInProgress, nowTimeProvider);
+                    _storageFileAccessor.SetCandidateFileProcessState(candidateFile.ID, (ulong)MachineOptStatus.InProgress, nowTimeProvider);
 				    bool includeReadOnlyFiles = _dataStorageCoordinator.IncludeReadOnlyFiles;
 
 					Process process = null;
 					var timer = new System.Diagnostics.Stopwatch();
 					string outFileName = null;
 					ulong processExitCode = 0;
-					ulong fileData = 0; // Initialise to something
-					bool doFallBackAttempt = false;
+					ulong counterGroup = 0; // Initialise to something
+					bool launchFailed = false;
 					try
 					{
 						// Configure the process using the StartInfo properties.
@@ -186,10 +184,10 @@ namespace VideoShared
                         }
 
                         var exeStrictFiltering = new DisableStrictFilteringProperty();
-					    bool regVal = false;
-					    if (exeStrictFiltering.Read(out regVal))
+					    bool strictFilteringDisabled = false;
+					    if (exeStrictFiltering.Read(out strictFilteringDisabled))
 					    {
-					        if (true == regVal)
+					        if (true == strictFilteringDisabled)
 					        {
 					            process.StartInfo.Arguments += " --disableStrictFiltering";
 					        }
@@ -249,18 +247,17 @@ namespace VideoShared
                         NXLogger.LogError(string.Format("Exception Handler for Video Trancoding, error massage: {0}", ex.Message));
 						// Any exception here, including ones after a successful start, is recorded
 						// as FailedToLaunchOptimiserProcess.
-						doFallBackAttempt = true;
-						var subFsPath = candidateFile.Path;
+						launchFailed = true;
 						var msg = string.Format("Video process failed to start. Error: {0}", ex.ToString());
-						_jobDataAccessor.SetJobHandledError(subFsPath, msg);
+						_jobDataAccessor.SetJobHandledError(candidateFile.Path, msg);
 					}
 					if (process != null)
 						process.Dispose();
 
 					string customCounterName = null;
-					if (doFallBackAttempt)
+					if (launchFailed)
 					{
-						fileData = (ulong)FileCounterGroups.Groups.FailedToLaunchOptimiserProcess;
+						counterGroup = (ulong)FileCounterGroups.Groups.FailedToLaunchOptimiserProcess;
 						customCounterName = _customCounters.GetName((long)FileCounterGroups.Groups.FailedToLaunchOptimiserProcess, false, false);
                         NXLogger.LogDebug(customCounterName);
                     }
@@ -268,9 +265,9 @@ namespace VideoShared
 					{
 						if (0 != processExitCode)
 						{
-							// Exit code 0 leaves fileData at 0, which means success. Other codes
+							// Exit code 0 leaves counterGroup at 0, which means success. Other codes
 							// become group values, for example 207 becomes UserCancelled (107).
-							fileData = ((ulong)(FileCounterGroups.MapExitCodesToFileCounterGroups((int)processExitCode)));
+							counterGroup = ((ulong)(FileCounterGroups.MapExitCodesToFileCounterGroups((int)processExitCode)));
 							customCounterName = _customCounters.GetName((long)processExitCode, true, true);
 						}
 						NXLogger.LogDebug(String.Format("NXPVideoOptimizer exit code: {0}({1})", processExitCode, customCounterName));
@@ -293,7 +290,7 @@ namespace VideoShared
                     // RestoreReadOnlyPropertyFailed still produced a compressed file, so it takes
                     // the success path and also reports the error. For example, an original of 200
                     // bytes and an output of 150 bytes gives a reduction of 25.00%.
-                    if (0 == fileData || (ulong)FileCounterGroups.Groups.RestoreReadOnlyPropertyFailed == fileData)
+                    if (0 == counterGroup || (ulong)FileCounterGroups.Groups.RestoreReadOnlyPropertyFailed == counterGroup)
 					{
 						UInt64 fileSize = 0;
 						if (BasicPathUtils.GetFileSize(outFileName, ref fileSize))
@@ -301,7 +298,7 @@ namespace VideoShared
 							outputFileSize = fileSize;
 							NXLogger.LogInfo(String.Format("Compressed file {0}, Reduction = {1}%, Elapsed Time: {2}",
 										candidateFile.Path, ((((double)candidateFile.OriginalFileSize - outputFileSize) / (double)candidateFile.OriginalFileSize) * 100.0d).ToString("N2"), elapsedTimeStr));
-							if ((ulong)FileCounterGroups.Groups.RestoreReadOnlyPropertyFailed == fileData)
+							if ((ulong)FileCounterGroups.Groups.RestoreReadOnlyPropertyFailed == counterGroup)
 							{
 								NXLogger.LogError(String.Format("Failed to restore read-only property for compressed file {0}",
 											candidateFile.Path));
@@ -315,12 +312,12 @@ namespace VideoShared
 					else
 					{
 						NXLogger.LogInfo(String.Format("Failed to compress file: {0}, Status: {1}({2}), Elapsed Time: {3}",
-							candidateFile.Path, fileData, customCounterName, elapsedTimeStr));
+							candidateFile.Path, counterGroup, customCounterName, elapsedTimeStr));
 					}
 
 					// Only record as completed if not user Cancelled in middle of it and trying to stop program entirely
-					if( (ulong)FileCounterGroups.Groups.UserCancelled != fileData )
-						_storageFileAccessor.SetCandidateFileProcessedResult( candidateFile.ID, fileData, outputFileSize, nowProvider );
+					if( (ulong)FileCounterGroups.Groups.UserCancelled != counterGroup )
+						_storageFileAccessor.SetCandidateFileProcessedResult( candidateFile.ID, counterGroup, outputFileSize, nowProvider );
 
 					// Checked after recording, so the file just processed keeps its result before
 					// the worker exits.

@@ -28,10 +28,10 @@ namespace VideoShared
                 bool ro = false;
                 try
                 {
-                    var valueName = String.Format(_settingsRegistryKey, _version);
+                    var keyName = String.Format(_settingsRegistryKey, _version);
                     // The default false is returned when the value is absent, but a missing key
                     // yields null, hence the null check.
-                    var o = Registry.GetValue(valueName, _replaceOriginalsName, false);
+                    var o = Registry.GetValue(keyName, _replaceOriginalsName, false);
                     if (o != null)
                     {
                         // Convert.ToBoolean treats any nonzero DWORD as true and throws on strings

@@ -55,7 +55,7 @@ namespace VideoShared
 
                 // Both pipes are read to their end while the child runs, so it never blocks on a
                 // full one; stdout is not used.
-                var output = _process.StandardOutput.ReadToEndAsync();
+                _process.StandardOutput.ReadToEndAsync();
                 errors = _process.StandardError.ReadToEndAsync();
 
                 // Wait for the process to return
